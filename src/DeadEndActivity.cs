@@ -52,6 +52,7 @@ namespace DeadEnd
 		{
 			base.OnStop();
 			EasyTracker.GetInstance(this).ActivityStop(this);
+			SendNotification();
 		}
 
 		/// <summary>
@@ -117,6 +118,7 @@ namespace DeadEnd
 		}
 	}
 
+	[BroadcastReceiver]
 	public class NotificationReceiver : BroadcastReceiver
 	{
 		public override void OnReceive(Context context, Intent intent)
@@ -155,6 +157,8 @@ namespace DeadEnd
 		}
 	}
 
+	[BroadcastReceiver]
+	[IntentFilter(new[] { AudioManager.RingerModeChangedAction })]
 	public class RingerChangeReciever : BroadcastReceiver
 	{
 		public override void OnReceive(Context context, Intent intent)

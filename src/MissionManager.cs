@@ -116,6 +116,18 @@ namespace DeadEnd
             }
         }
 
+        /// <summary>
+        /// The distance missions, each equal to its mission id. Mile3 is the tilt-controls run to
+        /// the end and Mile4 the plain one, both at MileMission3.
+        /// </summary>
+        public enum MissionEnum
+        {
+            Mile1 = 3,
+            Mile2 = 4,
+            Mile3 = 1,
+            Mile4 = 5
+        }
+
         public static float MileMission1 = 3f;
         public static float MileMission2 = 7f;
         public static float MileMission3 = 10f;

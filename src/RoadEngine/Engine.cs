@@ -12,7 +12,6 @@ using DeadEnd.SoundEngine;
 using DeadEnd.BloodsplatEngine;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Devices.Sensors;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input.Touch;
 using Android.OS;
 using Android.App;
@@ -334,6 +333,7 @@ namespace DeadEnd.RoadEngine
         }
 
         public bool DisplayEnding = false;
+        public static bool DrawMainMenu;
 
         #region FPS
         int frameCount = 0;
@@ -1099,7 +1099,7 @@ namespace DeadEnd.RoadEngine
 
                 float factor = 0;
                 
-                factor = touchTurning;
+                factor = touchTurning != 0 ? touchTurning : gamePadTurning;
 
                 if (GameOver)
                 {

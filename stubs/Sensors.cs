@@ -1,0 +1,25 @@
+// Stand-in for the phone's accelerometer (Microsoft.Devices.Sensors). Readings are in m/s². It
+// reports a device lying still unless a test sets a reading.
+using System;
+using Microsoft.Xna.Framework;
+
+namespace Microsoft.Devices.Sensors
+{
+    public class AccelerometerFailedException : Exception
+    {
+    }
+
+    public class AccelerometerReading
+    {
+        public Vector3 Acceleration { get; set; }
+    }
+
+    public class Accelerometer
+    {
+        public static Vector3 DeviceAcceleration = new Vector3(0, 0, 9.81f);
+
+        public AccelerometerReading CurrentValue { get { return new AccelerometerReading { Acceleration = DeviceAcceleration }; } }
+
+        public void Start() { }
+    }
+}
