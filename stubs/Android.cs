@@ -50,7 +50,11 @@ namespace Android.App
         public void PerformDestroy() { OnDestroy(); }
         public void DispatchActivityResult(int requestCode, Result resultCode, Content.Intent data) { OnActivityResult(requestCode, resultCode, data); }
 
-        public void SetContentView(Views.View view) { }
+        // The host shows the view and hands it the finger, for which the mouse stands in here.
+        public void SetContentView(Views.View view)
+        {
+            Host.MouseFinger.Attach();
+        }
 
         // The game's loop runs on the thread that Android calls the UI thread.
         public void RunOnUiThread(Action action) { action(); }
@@ -196,7 +200,7 @@ namespace Android.Content
 
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
         {
-            return new SharedPreferences(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), name + ".prefs"));
+            return new SharedPreferences(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), name + ".prefs"));
         }
     }
 
@@ -214,7 +218,7 @@ namespace Android.Content
         bool Commit();
     }
 
-    // Shared preferences kept as key=value lines in a file of the personal folder.
+    // Shared preferences kept as key=value lines in a file of the home folder.
     class SharedPreferences : ISharedPreferences, ISharedPreferencesEditor
     {
         readonly string path;

@@ -96,7 +96,7 @@ namespace DeadEnd.GameState
 
         private static string SavePath
         {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "playerstats.sav"); }
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "playerstats.sav"); }
         }
 
         public static int GetUpgradeCount()

@@ -1,0 +1,323 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using DeadEnd.GameState;
+using DeadEnd.RoadEngine;
+using DeadEnd.RoadGenerator;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input.Touch;
+using Xunit;
+
+namespace DeadEnd.Tests
+{
+    /// <summary>
+    /// Issue 5: gibs and blood splats, the wipers, the trial's full-game reminders and the ending,
+    /// each through the Engine or DeadEndGame that uses it.
+    /// </summary>
+    [Collection("Game")]
+    public class EffectsTests
+    {
+        static readonly GameTime Frame = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0));
+        static readonly GameTime Tenth = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.1));
+        static readonly GameTime Quarter = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.25));
+
+        readonly GameFixture fixture;
+
+        public EffectsTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void AZombieHitSpraysGibsThatFallAndDieAwayAndSplatsBlood()
+        {
+            WithEngine(engine =>
+            {
+                StartRun(engine);
+                HitFatZombie(engine);
+
+                IList gibs = Particles(engine, "gibParticleEmitter");
+                Assert.Equal(17, gibs.Count);
+                // π is straight up the screen: the spray leaves upward.
+                Assert.All(gibs.Cast<object>(), gib => Assert.True(Get<Vector2>(gib, "Velocity").Y < 0));
+                // A fat zombie splats three times (two extra, then the usual one).
+                Assert.Equal(3, Field<IList>(Field<object>(engine, "bloodsplatEngine"), "splats").Count);
+
+                bool sawAllFalling = false;
+                for (int i = 0; i < 300 && gibs.Count > 0; i++)
+                {
+                    engine.Update(Frame);
+                    gibs = Particles(engine, "gibParticleEmitter");
+                    sawAllFalling |= gibs.Count > 0 && AllFalling(gibs);
+                }
+                Assert.True(sawAllFalling, "the gibs never fell back down");
+                Assert.Empty(gibs.Cast<object>());
+                // Splats stay on the windshield after the gibs are gone.
+                Assert.Equal(3, Field<IList>(Field<object>(engine, "bloodsplatEngine"), "splats").Count);
+            });
+        }
+
+        [Fact]
+        public void TheWipersSweepCleansTheSplatsAtItsEnd()
+        {
+            WithEngine(engine =>
+            {
+                StartRun(engine);
+                HitFatZombie(engine);
+                IList splats = Field<IList>(Field<object>(engine, "bloodsplatEngine"), "splats");
+                Assert.NotEmpty(splats);
+                PlayerStats.WindshieldCount = 1;
+
+                // A horizontal swipe across a third of the screen calls the wipers.
+                int width = fixture.Game.GraphicsDevice.Viewport.Width;
+                int height = fixture.Game.GraphicsDevice.Viewport.Height;
+                Touch(TouchLocationState.Pressed, new Vector2(width * 0.3f, height * 0.5f));
+                Touch(TouchLocationState.Moved, new Vector2(width * 0.6f, height * 0.5f));
+                engine.Update(Frame);
+                Touch(TouchLocationState.Released, new Vector2(width * 0.6f, height * 0.5f));
+
+                Assert.Equal(0, PlayerStats.WindshieldCount);
+                Assert.True(Field<bool>(engine, "isCleaning"));
+                for (int i = 0; i < 5; i++)
+                {
+                    engine.Update(Tenth);
+                }
+                Assert.NotEmpty(splats); // mid-sweep
+                for (int i = 0; i < 10; i++)
+                {
+                    engine.Update(Tenth);
+                }
+                Assert.False(Field<bool>(engine, "isCleaning"));
+                Assert.Empty(splats);
+            });
+        }
+
+        [Fact]
+        public void ATrialRunPastTheLimitShowsTheRemindersAndANewRoadClearsThem()
+        {
+            WithEngine(false, engine =>
+            {
+                object ads = Field<object>(engine, "falseAdsManager");
+                engine.Distance = GameSettings.TRIAL_MAX_DISTANCE;
+                Assert.True(UpdateUntil(engine, () => Field<bool>(ads, "isShowing"), 200));
+                Assert.True(engine.PauseTriggeredByLimit);
+
+                // The badge moves across the screen.
+                float x = Field<float>(ads, "posX");
+                engine.Update(Tenth);
+                Assert.True(Field<float>(ads, "posX") < x);
+
+                engine.Road = Generator.GetNewRoad();
+                Assert.False(Field<bool>(ads, "isShowing"));
+                Assert.False(UpdateUntil(engine, () => Field<bool>(ads, "isShowing"), 100));
+            });
+        }
+
+        [Fact]
+        public void AFullGameRunPastTheTrialLimitShowsNoReminders()
+        {
+            WithEngine(true, engine =>
+            {
+                engine.Distance = GameSettings.TRIAL_MAX_DISTANCE;
+                Assert.False(UpdateUntil(engine, () => Field<bool>(Field<object>(engine, "falseAdsManager"), "isShowing"), 100));
+                Assert.False(engine.PauseTriggeredByLimit);
+            });
+        }
+
+        [Fact]
+        public void TheEndingGoesThroughItsStatesToTheMessageThenInputLeavesIt()
+        {
+            WithEndingFromRun(game =>
+            {
+                Ending ending = Field<Ending>(game, "ending");
+                var states = new List<EndingState> { ending.State };
+                for (int i = 0; i < 100 && ending.State != EndingState.Message; i++)
+                {
+                    GameFrame(game, Quarter);
+                    if (states[states.Count - 1] != ending.State)
+                    {
+                        states.Add(ending.State);
+                    }
+                }
+                Assert.Equal(new[] { EndingState.FadeOut, EndingState.Animating, EndingState.Waiting, EndingState.FadeToMessage, EndingState.Message }, states);
+
+                // The message stays up, over the road, until input.
+                for (int i = 0; i < 8; i++)
+                {
+                    GameFrame(game, Quarter);
+                }
+                Assert.Equal(EndingState.Message, ending.State);
+                Assert.Equal(GameScreen.Ending, Field<GameScreen>(game, "currentScreen"));
+
+                Tap(game);
+                Assert.Equal(GameScreen.GameOver, Field<GameScreen>(game, "currentScreen"));
+            });
+        }
+
+        [Fact]
+        public void InputBeforeTheEndingsMessageSkipsToIt()
+        {
+            WithEndingFromRun(game =>
+            {
+                Ending ending = Field<Ending>(game, "ending");
+                GameFrame(game, Tenth);
+                Assert.Equal(EndingState.FadeOut, ending.State);
+
+                Tap(game);
+                Assert.Equal(EndingState.Message, ending.State);
+                Assert.Equal(GameScreen.Ending, Field<GameScreen>(game, "currentScreen"));
+
+                Tap(game);
+                Assert.Equal(GameScreen.GameOver, Field<GameScreen>(game, "currentScreen"));
+            });
+        }
+
+        // ---- helpers ----
+
+        /// <summary>A fresh Engine built as DeadEndGame.LoadEngine builds it, on the game thread.</summary>
+        void WithEngine(Action<Engine> test)
+        {
+            WithEngine(true, test);
+        }
+
+        void WithEngine(bool fullGame, Action<Engine> test)
+        {
+            Assert.True(fixture.RunPastSplash());
+            fixture.Run(() =>
+            {
+                var game = fixture.Game;
+                bool wasFullGame = DeadEndGame.IsFullGame;
+                var engine = new Engine(Field<SpriteBatch>(game, "spriteBatch"), game.GraphicsDevice.Viewport, game.Content, game.GraphicsDevice, PlayerIndex.One);
+                try
+                {
+                    DeadEndGame.IsFullGame = fullGame;
+                    engine.Road = Generator.GetNewRoad();
+                    test(engine);
+                }
+                finally
+                {
+                    DeadEndGame.IsFullGame = wasFullGame;
+                    engine.UnloadContent();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Puts the game's own engine on a fresh road in a full-game run and lets it reach the last
+        /// distance mission, so that DeadEndGame itself starts the ending.
+        /// </summary>
+        void WithEndingFromRun(Action<DeadEndGame> test)
+        {
+            Assert.True(fixture.RunPastSplash());
+            fixture.Run(() =>
+            {
+                var game = fixture.Game;
+                bool wasFullGame = DeadEndGame.IsFullGame;
+                var engine = Field<Engine>(game, "engine");
+                GameScreen screen = Field<GameScreen>(game, "currentScreen");
+                try
+                {
+                    DeadEndGame.IsFullGame = true;
+                    MissionManager.MissionAccomplished[(int)MissionManager.MissionEnum.Mile4] = false;
+                    engine.Road = Generator.GetNewRoad();
+                    SetField(game, "currentScreen", GameScreen.Gameplay);
+                    engine.Distance = MissionManager.MileMission3;
+                    GameFrame(game, Frame);
+                    Assert.Equal(GameScreen.Ending, Field<GameScreen>(game, "currentScreen"));
+                    test(game);
+                }
+                finally
+                {
+                    DeadEndGame.IsFullGame = wasFullGame;
+                    engine.Road = Generator.GetNewRoad();
+                    SetField(game, "currentScreen", screen);
+                }
+            });
+        }
+
+        void StartRun(Engine engine)
+        {
+            engine.Start();
+            Assert.True(UpdateUntil(engine, () => Field<bool>(engine, "hasStarted"), 50));
+        }
+
+        /// <summary>Puts a fat zombie (always run over, never riding) just ahead of the car, in its lane.</summary>
+        static void HitFatZombie(Engine engine)
+        {
+            float lane = Field<float>(engine, "lastDelta") / engine.InternalResolution.Width;
+            float position = engine.PlayerCar.Position + 2;
+            int segment = (int)Math.Floor(position / 5) % engine.Road.Parts.Length;
+            var zombie = new ObjectOnRoad(position, 0, lane, segment, ObjectOnRoadType.FatZombie1, CarTexSide.Back, false, false);
+            Field<List<ObjectOnRoad>>(engine, "roadObjects").Add(zombie);
+            engine.Update(Frame);
+            Assert.DoesNotContain(zombie, Field<List<ObjectOnRoad>>(engine, "roadObjects"));
+        }
+
+        static bool UpdateUntil(Engine engine, Func<bool> condition, int tenths)
+        {
+            for (int i = 0; i < tenths && !condition(); i++)
+            {
+                engine.Update(Tenth);
+            }
+            return condition();
+        }
+
+        static IList Particles(Engine engine, string emitter)
+        {
+            return Field<IList>(Field<object>(engine, emitter), "particles");
+        }
+
+        static bool AllFalling(IList particles)
+        {
+            foreach (object particle in particles)
+            {
+                if (Get<Vector2>(particle, "Velocity").Y <= 0)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>One game update and draw with the given frame time, as the game loop runs them.</summary>
+        static void GameFrame(DeadEndGame game, GameTime time)
+        {
+            typeof(DeadEndGame).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game, new object[] { time });
+            typeof(DeadEndGame).GetMethod("Draw", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game, new object[] { time });
+        }
+
+        /// <summary>A finger's tap in the middle of the screen, then the frame that reads it.</summary>
+        static void Tap(DeadEndGame game)
+        {
+            var middle = new Vector2(game.GraphicsDevice.Viewport.Width / 2, game.GraphicsDevice.Viewport.Height / 2);
+            Touch(TouchLocationState.Pressed, middle);
+            Touch(TouchLocationState.Released, middle);
+            GameFrame(game, Frame);
+        }
+
+        /// <summary>Feeds a touch to MonoGame's touch panel, where the platform feeds the finger (or the mouse).</summary>
+        static void Touch(TouchLocationState state, Vector2 position)
+        {
+            typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null)
+                .Invoke(null, new object[] { 77, state, position });
+        }
+
+        static T Field<T>(object owner, string name)
+        {
+            return GameFixture.Field<T>(owner, name);
+        }
+
+        static T Get<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
+        }
+    }
+}
