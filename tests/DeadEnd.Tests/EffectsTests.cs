@@ -42,9 +42,9 @@ namespace DeadEnd.Tests
                 IList gibs = Particles(engine, "gibParticleEmitter");
                 Assert.Equal(17, gibs.Count);
                 // π is straight up the screen: the spray leaves upward.
-                Assert.All(gibs.Cast<object>(), gib => Assert.True(Get<Vector2>(gib, "Velocity").Y < 0));
+                Assert.All(gibs.Cast<object>(), gib => Assert.True(GameFixture.Field<Vector2>(gib, "Velocity").Y < 0));
                 // A fat zombie splats three times (two extra, then the usual one).
-                Assert.Equal(3, Field<IList>(Field<object>(engine, "bloodsplatEngine"), "splats").Count);
+                Assert.Equal(3, GameFixture.Field<IList>(GameFixture.Field<object>(engine, "bloodsplatEngine"), "splats").Count);
 
                 bool sawAllFalling = false;
                 for (int i = 0; i < 300 && gibs.Count > 0; i++)
@@ -56,7 +56,7 @@ namespace DeadEnd.Tests
                 Assert.True(sawAllFalling, "the gibs never fell back down");
                 Assert.Empty(gibs.Cast<object>());
                 // Splats stay on the windshield after the gibs are gone.
-                Assert.Equal(3, Field<IList>(Field<object>(engine, "bloodsplatEngine"), "splats").Count);
+                Assert.Equal(3, GameFixture.Field<IList>(GameFixture.Field<object>(engine, "bloodsplatEngine"), "splats").Count);
             });
         }
 
@@ -67,7 +67,7 @@ namespace DeadEnd.Tests
             {
                 StartRun(engine);
                 HitFatZombie(engine);
-                IList splats = Field<IList>(Field<object>(engine, "bloodsplatEngine"), "splats");
+                IList splats = GameFixture.Field<IList>(GameFixture.Field<object>(engine, "bloodsplatEngine"), "splats");
                 Assert.NotEmpty(splats);
                 PlayerStats.WindshieldCount = 1;
 
@@ -80,7 +80,7 @@ namespace DeadEnd.Tests
                 Touch(TouchLocationState.Released, new Vector2(width * 0.6f, height * 0.5f));
 
                 Assert.Equal(0, PlayerStats.WindshieldCount);
-                Assert.True(Field<bool>(engine, "isCleaning"));
+                Assert.True(GameFixture.Field<bool>(engine, "isCleaning"));
                 for (int i = 0; i < 5; i++)
                 {
                     engine.Update(Tenth);
@@ -90,7 +90,7 @@ namespace DeadEnd.Tests
                 {
                     engine.Update(Tenth);
                 }
-                Assert.False(Field<bool>(engine, "isCleaning"));
+                Assert.False(GameFixture.Field<bool>(engine, "isCleaning"));
                 Assert.Empty(splats);
             });
         }
@@ -100,19 +100,19 @@ namespace DeadEnd.Tests
         {
             WithEngine(false, engine =>
             {
-                object ads = Field<object>(engine, "falseAdsManager");
+                object ads = GameFixture.Field<object>(engine, "falseAdsManager");
                 engine.Distance = GameSettings.TRIAL_MAX_DISTANCE;
-                Assert.True(UpdateUntil(engine, () => Field<bool>(ads, "isShowing"), 200));
+                Assert.True(UpdateUntil(engine, () => GameFixture.Field<bool>(ads, "isShowing"), 200));
                 Assert.True(engine.PauseTriggeredByLimit);
 
                 // The badge moves across the screen.
-                float x = Field<float>(ads, "posX");
+                float x = GameFixture.Field<float>(ads, "posX");
                 engine.Update(Tenth);
-                Assert.True(Field<float>(ads, "posX") < x);
+                Assert.True(GameFixture.Field<float>(ads, "posX") < x);
 
                 engine.Road = Generator.GetNewRoad();
-                Assert.False(Field<bool>(ads, "isShowing"));
-                Assert.False(UpdateUntil(engine, () => Field<bool>(ads, "isShowing"), 100));
+                Assert.False(GameFixture.Field<bool>(ads, "isShowing"));
+                Assert.False(UpdateUntil(engine, () => GameFixture.Field<bool>(ads, "isShowing"), 100));
             });
         }
 
@@ -122,7 +122,7 @@ namespace DeadEnd.Tests
             WithEngine(true, engine =>
             {
                 engine.Distance = GameSettings.TRIAL_MAX_DISTANCE;
-                Assert.False(UpdateUntil(engine, () => Field<bool>(Field<object>(engine, "falseAdsManager"), "isShowing"), 100));
+                Assert.False(UpdateUntil(engine, () => GameFixture.Field<bool>(GameFixture.Field<object>(engine, "falseAdsManager"), "isShowing"), 100));
                 Assert.False(engine.PauseTriggeredByLimit);
             });
         }
@@ -132,7 +132,7 @@ namespace DeadEnd.Tests
         {
             WithEndingFromRun(game =>
             {
-                Ending ending = Field<Ending>(game, "ending");
+                Ending ending = GameFixture.Field<Ending>(game, "ending");
                 var states = new List<EndingState> { ending.State };
                 for (int i = 0; i < 100 && ending.State != EndingState.Message; i++)
                 {
@@ -150,10 +150,10 @@ namespace DeadEnd.Tests
                     GameFrame(game, Quarter);
                 }
                 Assert.Equal(EndingState.Message, ending.State);
-                Assert.Equal(GameScreen.Ending, Field<GameScreen>(game, "currentScreen"));
+                Assert.Equal(GameScreen.Ending, GameFixture.Field<GameScreen>(game, "currentScreen"));
 
                 Tap(game);
-                Assert.Equal(GameScreen.GameOver, Field<GameScreen>(game, "currentScreen"));
+                Assert.Equal(GameScreen.GameOver, GameFixture.Field<GameScreen>(game, "currentScreen"));
             });
         }
 
@@ -162,16 +162,16 @@ namespace DeadEnd.Tests
         {
             WithEndingFromRun(game =>
             {
-                Ending ending = Field<Ending>(game, "ending");
+                Ending ending = GameFixture.Field<Ending>(game, "ending");
                 GameFrame(game, Tenth);
                 Assert.Equal(EndingState.FadeOut, ending.State);
 
                 Tap(game);
                 Assert.Equal(EndingState.Message, ending.State);
-                Assert.Equal(GameScreen.Ending, Field<GameScreen>(game, "currentScreen"));
+                Assert.Equal(GameScreen.Ending, GameFixture.Field<GameScreen>(game, "currentScreen"));
 
                 Tap(game);
-                Assert.Equal(GameScreen.GameOver, Field<GameScreen>(game, "currentScreen"));
+                Assert.Equal(GameScreen.GameOver, GameFixture.Field<GameScreen>(game, "currentScreen"));
             });
         }
 
@@ -190,7 +190,7 @@ namespace DeadEnd.Tests
             {
                 var game = fixture.Game;
                 bool wasFullGame = DeadEndGame.IsFullGame;
-                var engine = new Engine(Field<SpriteBatch>(game, "spriteBatch"), game.GraphicsDevice.Viewport, game.Content, game.GraphicsDevice, PlayerIndex.One);
+                var engine = new Engine(GameFixture.Field<SpriteBatch>(game, "spriteBatch"), game.GraphicsDevice.Viewport, game.Content, game.GraphicsDevice, PlayerIndex.One);
                 try
                 {
                     DeadEndGame.IsFullGame = fullGame;
@@ -216,24 +216,24 @@ namespace DeadEnd.Tests
             {
                 var game = fixture.Game;
                 bool wasFullGame = DeadEndGame.IsFullGame;
-                var engine = Field<Engine>(game, "engine");
-                GameScreen screen = Field<GameScreen>(game, "currentScreen");
+                var engine = GameFixture.Field<Engine>(game, "engine");
+                GameScreen screen = GameFixture.Field<GameScreen>(game, "currentScreen");
                 try
                 {
                     DeadEndGame.IsFullGame = true;
                     MissionManager.MissionAccomplished[(int)MissionManager.MissionEnum.Mile4] = false;
                     engine.Road = Generator.GetNewRoad();
-                    SetField(game, "currentScreen", GameScreen.Gameplay);
+                    GameFixture.SetField(game, "currentScreen", GameScreen.Gameplay);
                     engine.Distance = MissionManager.MileMission3;
                     GameFrame(game, Frame);
-                    Assert.Equal(GameScreen.Ending, Field<GameScreen>(game, "currentScreen"));
+                    Assert.Equal(GameScreen.Ending, GameFixture.Field<GameScreen>(game, "currentScreen"));
                     test(game);
                 }
                 finally
                 {
                     DeadEndGame.IsFullGame = wasFullGame;
                     engine.Road = Generator.GetNewRoad();
-                    SetField(game, "currentScreen", screen);
+                    GameFixture.SetField(game, "currentScreen", screen);
                 }
             });
         }
@@ -241,19 +241,19 @@ namespace DeadEnd.Tests
         void StartRun(Engine engine)
         {
             engine.Start();
-            Assert.True(UpdateUntil(engine, () => Field<bool>(engine, "hasStarted"), 50));
+            Assert.True(UpdateUntil(engine, () => GameFixture.Field<bool>(engine, "hasStarted"), 50));
         }
 
         /// <summary>Puts a fat zombie (always run over, never riding) just ahead of the car, in its lane.</summary>
         static void HitFatZombie(Engine engine)
         {
-            float lane = Field<float>(engine, "lastDelta") / engine.InternalResolution.Width;
+            float lane = GameFixture.Field<float>(engine, "lastDelta") / engine.InternalResolution.Width;
             float position = engine.PlayerCar.Position + 2;
             int segment = (int)Math.Floor(position / 5) % engine.Road.Parts.Length;
             var zombie = new ObjectOnRoad(position, 0, lane, segment, ObjectOnRoadType.FatZombie1, CarTexSide.Back, false, false);
-            Field<List<ObjectOnRoad>>(engine, "roadObjects").Add(zombie);
+            GameFixture.Field<List<ObjectOnRoad>>(engine, "roadObjects").Add(zombie);
             engine.Update(Frame);
-            Assert.DoesNotContain(zombie, Field<List<ObjectOnRoad>>(engine, "roadObjects"));
+            Assert.DoesNotContain(zombie, GameFixture.Field<List<ObjectOnRoad>>(engine, "roadObjects"));
         }
 
         static bool UpdateUntil(Engine engine, Func<bool> condition, int tenths)
@@ -267,14 +267,14 @@ namespace DeadEnd.Tests
 
         static IList Particles(Engine engine, string emitter)
         {
-            return Field<IList>(Field<object>(engine, emitter), "particles");
+            return GameFixture.Field<IList>(GameFixture.Field<object>(engine, emitter), "particles");
         }
 
         static bool AllFalling(IList particles)
         {
             foreach (object particle in particles)
             {
-                if (Get<Vector2>(particle, "Velocity").Y <= 0)
+                if (GameFixture.Field<Vector2>(particle, "Velocity").Y <= 0)
                 {
                     return false;
                 }
@@ -303,21 +303,6 @@ namespace DeadEnd.Tests
         {
             typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null)
                 .Invoke(null, new object[] { 77, state, position });
-        }
-
-        static T Field<T>(object owner, string name)
-        {
-            return GameFixture.Field<T>(owner, name);
-        }
-
-        static T Get<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
-        }
-
-        static void SetField(object owner, string name, object value)
-        {
-            owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(owner, value);
         }
     }
 }

@@ -84,7 +84,7 @@ namespace DeadEnd.Tests
             InRun(engine =>
             {
                 // Always run the zombie over: none jumps on the car (a 10% draw otherwise).
-                SetField(engine, "random", new NoZombieOnCar());
+                GameFixture.SetField(engine, "random", new NoZombieOnCar());
                 int segment = CarSegment(engine);
                 Place(engine, segment + 8, ObjectOnRoadType.Zombie1, CarTexSide.Back);
                 Place(engine, segment + 9, ObjectOnRoadType.Zombie1, CarTexSide.TurningLeft);
@@ -355,11 +355,6 @@ namespace DeadEnd.Tests
         {
             float lane = GameFixture.Field<float>(engine, "lastDelta") / engine.InternalResolution.Width;
             engine.Road.Parts[segment].ObjectOnRoad = new ObjectOnRoad(segment * SegmentSize, 0f, lane, segment, type, side, false, false);
-        }
-
-        static void SetField(object owner, string name, object value)
-        {
-            owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(owner, value);
         }
 
         sealed class NoZombieOnCar : Random

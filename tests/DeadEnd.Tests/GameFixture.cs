@@ -82,6 +82,12 @@ namespace DeadEnd.Tests
             return (T)type.GetField(name, flags).GetValue(owner is Type ? null : owner);
         }
 
+        /// <summary>Sets a private field of the game's code, where the player's input or chance would set it.</summary>
+        public static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(owner, value);
+        }
+
         /// <summary>Runs the game frame by frame until the condition holds, at most the given number of frames.</summary>
         public bool RunFramesUntil(Func<bool> condition, int maxFrames)
         {
