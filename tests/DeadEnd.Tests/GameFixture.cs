@@ -112,6 +112,7 @@ namespace DeadEnd.Tests
             Run(() => Game.Dispose());
             work.CompleteAdding();
             thread.Join();
+            Directory.Delete(Home, true);
         }
     }
 
