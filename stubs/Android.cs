@@ -13,7 +13,7 @@ namespace Android.App
 {
     public enum LaunchMode { Multiple, SingleTop, SingleTask, SingleInstance }
 
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class ActivityAttribute : Attribute
@@ -65,20 +65,19 @@ namespace Android.App
     public class PendingIntent
     {
         public Content.Intent Intent { get; private set; }
-        public int RequestCode { get; private set; }
 
         public static PendingIntent GetBroadcast(Content.Context context, int requestCode, Content.Intent intent, PendingIntentFlags flags)
         {
-            return new PendingIntent { Intent = intent, RequestCode = requestCode };
+            return new PendingIntent { Intent = intent };
         }
 
         public static PendingIntent GetActivity(Content.Context context, int requestCode, Content.Intent intent, PendingIntentFlags flags)
         {
-            return new PendingIntent { Intent = intent, RequestCode = requestCode };
+            return new PendingIntent { Intent = intent };
         }
     }
 
-    public enum AlarmType { RtcWakeup = 0, Rtc = 1 }
+    public enum AlarmType { RtcWakeup = 0 }
 
     public class AlarmManager
     {
@@ -99,18 +98,10 @@ namespace Android.App
     {
         public NotificationFlags Flags;
         public NotificationDefaults Defaults;
-        public int Icon;
-        public string TickerText;
-        public long When;
         public string ContentTitle, ContentText;
         public PendingIntent ContentIntent;
 
-        public Notification(int icon, string tickerText, long when)
-        {
-            Icon = icon;
-            TickerText = tickerText;
-            When = when;
-        }
+        public Notification(int icon, string tickerText, long when) { }
 
         public void SetLatestEventInfo(Content.Context context, Java.Lang.ICharSequence contentTitle, Java.Lang.ICharSequence contentText, PendingIntent contentIntent)
         {
@@ -173,7 +164,6 @@ namespace Android.Content
     [AttributeUsage(AttributeTargets.Class)]
     public class BroadcastReceiverAttribute : Attribute
     {
-        public bool Enabled = true, Exported;
     }
 
     public class Context
@@ -258,14 +248,13 @@ namespace Android.Content
 
         public string Action, Type, Component;
         public Net.Uri Data;
-        public readonly List<string> Categories = new List<string>();
         public readonly Dictionary<string, object> Extras = new Dictionary<string, object>();
 
         public Intent(string action) { Action = action; }
         public Intent(string action, Net.Uri uri) { Action = action; Data = uri; }
         public Intent(Context packageContext, Java.Lang.Class cls) { Component = cls.Name; }
 
-        public Intent AddCategory(string category) { Categories.Add(category); return this; }
+        public Intent AddCategory(string category) { return this; }
         public Intent PutExtra(string name, string value) { Extras[name] = value; return this; }
         public Intent SetType(string type) { Type = type; return this; }
 
