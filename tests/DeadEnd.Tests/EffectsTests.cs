@@ -188,9 +188,8 @@ namespace DeadEnd.Tests
             Assert.True(fixture.RunPastSplash());
             fixture.Run(() =>
             {
-                var game = fixture.Game;
                 bool wasFullGame = DeadEndGame.IsFullGame;
-                var engine = new Engine(GameFixture.Field<SpriteBatch>(game, "spriteBatch"), game.GraphicsDevice.Viewport, game.Content, game.GraphicsDevice, PlayerIndex.One);
+                var engine = fixture.NewEngine();
                 try
                 {
                     DeadEndGame.IsFullGame = fullGame;

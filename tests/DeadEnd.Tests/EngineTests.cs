@@ -6,7 +6,6 @@ using DeadEnd.GameState;
 using DeadEnd.RoadEngine;
 using DeadEnd.RoadGenerator;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
@@ -273,12 +272,11 @@ namespace DeadEnd.Tests
             Assert.True(fixture.RunPastSplash());
             fixture.Run(() =>
             {
-                var game = fixture.Game;
                 var gestures = TouchPanel.EnabledGestures;
                 bool tilt = PlayerStats.TiltToTurn;
                 PlayerStats.TiltToTurn = tiltToTurn;
                 Engine.IsTapeActive = false;
-                var engine = new Engine(GameFixture.Field<SpriteBatch>(game, "spriteBatch"), game.GraphicsDevice.Viewport, game.Content, game.GraphicsDevice, PlayerIndex.One);
+                var engine = fixture.NewEngine();
                 try
                 {
                     engine.Road = EmptyRoad();

@@ -101,6 +101,12 @@ namespace DeadEnd.Tests
             });
         }
 
+        /// <summary>A new Engine, built as DeadEndGame.LoadEngine builds it. Call it inside Run.</summary>
+        public RoadEngine.Engine NewEngine()
+        {
+            return new RoadEngine.Engine(Field<Microsoft.Xna.Framework.Graphics.SpriteBatch>(Game, "spriteBatch"), Game.GraphicsDevice.Viewport, Game.Content, Game.GraphicsDevice, PlayerIndex.One);
+        }
+
         /// <summary>Runs the game from wherever it is until its splash and loading are over.</summary>
         public bool RunPastSplash()
         {
