@@ -22,14 +22,14 @@ namespace DeadEnd
 	/// </summary>
 	public class Ending
 	{
-		private const int frameCount = 4;
-		private const float fadeOutTime = 1.0f;
-		private const float frameTime = 0.5f;
-		private const float waitingTime = 2.0f;
-		private const float fadeToMessageTime = 1.0f;
-		private const float messageFadeTime = 1.0f;
+		private const int FrameCount = 4;
+		private const float FadeOutTime = 1.0f;
+		private const float FrameTime = 0.5f;
+		private const float WaitingTime = 2.0f;
+		private const float FadeToMessageTime = 1.0f;
+		private const float MessageFadeTime = 1.0f;
 		// How dark the road stays behind the message.
-		private const float messageBackground = 0.5f;
+		private const float MessageBackground = 0.5f;
 		
 		private string[] message = new string[] { "You reached the end of the road.", "Thanks for playing!" };
 		
@@ -42,8 +42,8 @@ namespace DeadEnd
 		
 		public Ending(ContentManager content, GraphicsDevice graphicsDevice)
 		{
-			frames = new Texture2D[frameCount];
-			for(int i = 0; i < frameCount; i++)
+			frames = new Texture2D[FrameCount];
+			for(int i = 0; i < FrameCount; i++)
 			{
 				frames[i] = content.Load<Texture2D>("Ending/frame" + i);
 			}
@@ -62,26 +62,26 @@ namespace DeadEnd
 		public void Update(float elapsed, GraphicsDevice graphicsDevice)
 		{
 			currentTime += elapsed;
-			if(State == EndingState.FadeOut && currentTime >= fadeOutTime)
+			if(State == EndingState.FadeOut && currentTime >= FadeOutTime)
 			{
 				State = EndingState.Animating;
 				currentTime = 0f;
 			}
 			else if(State == EndingState.Animating)
 			{
-				currentFrame = Math.Min((int)(currentTime / frameTime), frameCount - 1);
-				if(currentTime >= frameTime * frameCount)
+				currentFrame = Math.Min((int)(currentTime / FrameTime), FrameCount - 1);
+				if(currentTime >= FrameTime * FrameCount)
 				{
 					State = EndingState.Waiting;
 					currentTime = 0f;
 				}
 			}
-			else if(State == EndingState.Waiting && currentTime >= waitingTime)
+			else if(State == EndingState.Waiting && currentTime >= WaitingTime)
 			{
 				State = EndingState.FadeToMessage;
 				currentTime = 0f;
 			}
-			else if(State == EndingState.FadeToMessage && currentTime >= fadeToMessageTime)
+			else if(State == EndingState.FadeToMessage && currentTime >= FadeToMessageTime)
 			{
 				State = EndingState.Message;
 				currentTime = 0f;
@@ -99,7 +99,7 @@ namespace DeadEnd
 			}
 			State = EndingState.Message;
 			currentTime = 0f;
-			currentFrame = frameCount - 1;
+			currentFrame = FrameCount - 1;
 			return false;
 		}
 		
@@ -111,7 +111,7 @@ namespace DeadEnd
 			
 			if(State == EndingState.FadeOut)
 			{
-				spriteBatch.Draw(brushTexture, bounds, Color.Black * Math.Min(1f, currentTime / fadeOutTime));
+				spriteBatch.Draw(brushTexture, bounds, Color.Black * Math.Min(1f, currentTime / FadeOutTime));
 			}
 			else if(State == EndingState.Animating || State == EndingState.Waiting)
 			{
@@ -120,7 +120,7 @@ namespace DeadEnd
 			}
 			else if(State == EndingState.FadeToMessage)
 			{
-				float amount = Math.Min(1f, currentTime / fadeToMessageTime);
+				float amount = Math.Min(1f, currentTime / FadeToMessageTime);
 				spriteBatch.Draw(brushTexture, bounds, Color.Black);
 				spriteBatch.Draw(frames[currentFrame], bounds, Color.White * (1f - amount));
 				DrawMessage(spriteBatch, bounds, font, amount);
@@ -128,8 +128,8 @@ namespace DeadEnd
 			else
 			{
 				// The road is drawn behind again: the black lifts to half over a second.
-				float amount = Math.Min(1f, currentTime / messageFadeTime);
-				spriteBatch.Draw(brushTexture, bounds, Color.Black * (1f - amount * (1f - messageBackground)));
+				float amount = Math.Min(1f, currentTime / MessageFadeTime);
+				spriteBatch.Draw(brushTexture, bounds, Color.Black * (1f - amount * (1f - MessageBackground)));
 				DrawMessage(spriteBatch, bounds, font, 1f);
 			}
 			

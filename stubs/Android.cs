@@ -11,7 +11,7 @@ using Microsoft.Xna.Framework.Audio;
 
 namespace Android.App
 {
-    public enum LaunchMode { Multiple, SingleTop, SingleTask, SingleInstance }
+    public enum LaunchMode { SingleTop = 1 }
 
     public enum Result { Canceled = 0, Ok = -1 }
 
@@ -281,7 +281,7 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, SensorLandscape = 6 }
+    public enum ScreenOrientation { SensorLandscape = 6 }
 
     [Flags]
     public enum ConfigChanges { Keyboard = 16, KeyboardHidden = 32, Orientation = 128 }
@@ -324,11 +324,8 @@ namespace Android.Views
 
     public class Window
     {
-        public WindowManagerFlags Flags;
-
         public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask)
         {
-            Flags = (Flags & ~mask) | (flags & mask);
         }
     }
 

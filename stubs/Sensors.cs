@@ -1,5 +1,5 @@
 // Stand-in for the phone's accelerometer (Microsoft.Devices.Sensors). Readings are in m/s². It
-// reports a device lying still unless a test sets a reading.
+// reports a device lying still.
 using System;
 using Microsoft.Xna.Framework;
 
@@ -16,9 +16,7 @@ namespace Microsoft.Devices.Sensors
 
     public class Accelerometer
     {
-        public static Vector3 DeviceAcceleration = new Vector3(0, 0, 9.81f);
-
-        public AccelerometerReading CurrentValue { get { return new AccelerometerReading { Acceleration = DeviceAcceleration }; } }
+        public AccelerometerReading CurrentValue { get { return new AccelerometerReading { Acceleration = new Vector3(0, 0, 9.81f) }; } }
 
         public void Start() { }
     }

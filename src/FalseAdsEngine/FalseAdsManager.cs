@@ -10,8 +10,8 @@ namespace DeadEnd.FalseAdsEngine
     /// </summary>
     public class FalseAdsManager
     {
-        private const float timeBetweenAds = 3.0f;
-        private const float crossingTime = 4.0f;
+        private const float TimeBetweenAds = 3.0f;
+        private const float CrossingTime = 4.0f;
 
         private Texture2D texture;
         private Rectangle source = new Rectangle(0, 0, 155, 105);
@@ -37,7 +37,7 @@ namespace DeadEnd.FalseAdsEngine
         {
             if (isShowing)
             {
-                posX -= (viewportBounds.Width + width) / crossingTime * elapsed;
+                posX -= (viewportBounds.Width + width) / CrossingTime * elapsed;
                 if (posX <= viewportBounds.X - width)
                 {
                     isShowing = false;
@@ -47,7 +47,7 @@ namespace DeadEnd.FalseAdsEngine
             else
             {
                 timeSinceLastAd += elapsed;
-                if (timeSinceLastAd >= timeBetweenAds)
+                if (timeSinceLastAd >= TimeBetweenAds)
                 {
                     isShowing = true;
                     posX = viewportBounds.X + viewportBounds.Width;

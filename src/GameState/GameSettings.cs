@@ -20,7 +20,10 @@ namespace DeadEnd.GameState
         public const float DAMAGE_TRAP_WRECK = 0.25f;
         public const float DAMAGE_CAR_BUMP = 0.3f;
         public const float DAMAGE_COPTER = 0.2f;
-        public const float DAMAGE_ZOMBIE_ON_CAR = 0.1f;
+        /// <summary>
+        /// Taken once per animation cycle (0.129 s) of a riding zombie: a new shield lasts about 5 s.
+        /// </summary>
+        public const float DAMAGE_ZOMBIE_ON_CAR = 0.025f;
 
         /// <summary>
         /// At or below this life the bar blinks.

@@ -46,6 +46,7 @@ namespace DeadEnd.OSSpecific
                 .SetMessage("If you enjoy Dead End, please take a moment to rate it. Thanks for your support!")
                 .SetPositiveButton("Rate", (sender, e) => {
                     context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse("market://details?id=" + context.PackageName)));
+                    editor.PutBoolean("dontshowagain", true).Commit();
                 })
                 .SetNeutralButton("Later", (sender, e) => {
                     editor.PutLong("launch_count", 0).Commit();

@@ -40,7 +40,8 @@ namespace DeadEnd.OSSpecific
 
         public static void CloseConnection()
         {
-            billingService?.Disconnect();
+            if (billingService != null)
+                billingService.Disconnect();
         }
     }
 }

@@ -23,9 +23,9 @@ namespace DeadEnd.ParticleEngine
             public float Life;
         }
 
-        private const int cellSize = 128;
-        private const int cellsPerRow = 4;
-        private const float lifeTime = 0.6f;
+        private const int CellSize = 128;
+        private const int CellsPerRow = 4;
+        private const float LifeTime = 0.6f;
 
         private Texture2D texture;
         private float speed;
@@ -65,11 +65,11 @@ namespace DeadEnd.ParticleEngine
                 Particle particle = new Particle();
                 particle.Position = EmitterLocation;
                 particle.Velocity = new Vector2(-(float)Math.Sin(angle), (float)Math.Cos(angle)) * speed;
-                particle.Source = new Rectangle(frame % cellsPerRow * cellSize, frame / cellsPerRow * cellSize, cellSize, cellSize);
+                particle.Source = new Rectangle(frame % CellsPerRow * CellSize, frame / CellsPerRow * CellSize, CellSize, CellSize);
                 particle.Rotation = (float)random.NextDouble() * MathHelper.TwoPi;
                 particle.Scale = DefaultScale;
                 particle.ScaleChange = scaleChange;
-                particle.Life = lifeTime;
+                particle.Life = LifeTime;
                 particles.Add(particle);
             }
         }
@@ -94,7 +94,7 @@ namespace DeadEnd.ParticleEngine
         {
             foreach (Particle particle in particles)
             {
-                spriteBatch.Draw(texture, particle.Position, particle.Source, Color.White, particle.Rotation, new Vector2(cellSize / 2, cellSize / 2), particle.Scale, SpriteEffects.None, 0f);
+                spriteBatch.Draw(texture, particle.Position, particle.Source, Color.White, particle.Rotation, new Vector2(CellSize / 2, CellSize / 2), particle.Scale, SpriteEffects.None, 0f);
             }
         }
     }

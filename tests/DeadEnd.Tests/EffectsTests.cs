@@ -47,7 +47,7 @@ namespace DeadEnd.Tests
                 Assert.Equal(3, GameFixture.Field<IList>(GameFixture.Field<object>(engine, "bloodsplatEngine"), "splats").Count);
 
                 bool sawAllFalling = false;
-                for (int i = 0; i < 300 && gibs.Count > 0; i++)
+                for (int i = 0; i < 60; i++)
                 {
                     engine.Update(Frame);
                     gibs = Particles(engine, "gibParticleEmitter");
@@ -55,8 +55,16 @@ namespace DeadEnd.Tests
                 }
                 Assert.True(sawAllFalling, "the gibs never fell back down");
                 Assert.Empty(gibs.Cast<object>());
-                // Splats stay on the windshield after the gibs are gone.
-                Assert.Equal(3, GameFixture.Field<IList>(GameFixture.Field<object>(engine, "bloodsplatEngine"), "splats").Count);
+                // A second on, the splats are still on the windshield; once their life has passed
+                // they are gone, with no wipers.
+                IList splats = GameFixture.Field<IList>(GameFixture.Field<object>(engine, "bloodsplatEngine"), "splats");
+                Assert.Equal(3, splats.Count);
+                for (int i = 0; i < 41; i++)
+                {
+                    engine.Update(Tenth);
+                }
+                Assert.False(GameFixture.Field<bool>(engine, "isCleaning"));
+                Assert.Empty(splats);
             });
         }
 

@@ -122,6 +122,24 @@ namespace DeadEnd.Tests
         }
 
         [Fact]
+        public void AZombieRidingTheCarForASecondTakesLessThanAThirdOfANewShield()
+        {
+            InRun(engine =>
+            {
+                // The zombie hit draws a jump onto the car (a 10% draw).
+                GameFixture.SetField(engine, "random", new ZombieOnCar());
+                int segment = CarSegment(engine);
+                Place(engine, segment + 8, ObjectOnRoadType.Zombie1, CarTexSide.Back);
+                Assert.True(Frames(engine, 60, () => GameFixture.Field<bool>(engine, "hasZombieOnCar")));
+
+                Frames(engine, 60);
+                Assert.True(GameFixture.Field<bool>(engine, "hasZombieOnCar"));
+                Assert.InRange(PlayerStats.ShieldLife, PlayerStats.MaxShieldLife * 2 / 3, PlayerStats.MaxShieldLife - GameSettings.DAMAGE_ZOMBIE_ON_CAR);
+                Assert.False(engine.GameOver);
+            });
+        }
+
+        [Fact]
         public void FlatTiresEndTheRunWithDeathStyle1_ABrokenShieldWithDeathStyle2()
         {
             InRun(engine =>
@@ -358,6 +376,11 @@ namespace DeadEnd.Tests
         sealed class NoZombieOnCar : Random
         {
             public override double NextDouble() => 0.99;
+        }
+
+        sealed class ZombieOnCar : Random
+        {
+            public override double NextDouble() => 0.0;
         }
     }
 }

@@ -179,7 +179,7 @@ namespace DeadEnd.Tests
         }
 
         [Fact]
-        public void TheRateDialogComesAtItsThresholdsLaterCountsAgainAndNoThanksStopsIt()
+        public void TheRateDialogComesAtItsThresholdsLaterCountsAgainAndRateOrNoThanksStopsIt()
         {
             File.Delete(Path.Combine(GameFixture.Home, "apprater.prefs"));
             Context context = fixture.Activity;
@@ -211,9 +211,20 @@ namespace DeadEnd.Tests
             dialog = launch();
             Assert.NotNull(dialog);
 
+            // Rate opens the store page; it and No thanks each stop the asking for good.
             Assert.Contains("[intent] android.intent.action.VIEW market://details?id=deadend", Printed(() => dialog.Click("Rate")));
+            for (int i = 0; i < 10; i++)
+            {
+                Assert.Null(launch());
+            }
 
-            dialog.Click("No thanks");
+            File.Delete(Path.Combine(GameFixture.Home, "apprater.prefs"));
+            for (int i = 0; i < 6; i++)
+            {
+                launch();
+            }
+            setFirstLaunch(3 * Day);
+            launch().Click("No thanks");
             for (int i = 0; i < 10; i++)
             {
                 Assert.Null(launch());
