@@ -144,7 +144,7 @@ namespace DeadEnd.Tests
                 var states = new List<EndingState> { ending.State };
                 for (int i = 0; i < 100 && ending.State != EndingState.Message; i++)
                 {
-                    GameFrame(game, Quarter);
+                    GameFixture.GameFrame(game, Quarter);
                     if (states[states.Count - 1] != ending.State)
                     {
                         states.Add(ending.State);
@@ -155,7 +155,7 @@ namespace DeadEnd.Tests
                 // The message stays up, over the road, until input.
                 for (int i = 0; i < 8; i++)
                 {
-                    GameFrame(game, Quarter);
+                    GameFixture.GameFrame(game, Quarter);
                 }
                 Assert.Equal(EndingState.Message, ending.State);
                 Assert.Equal(GameScreen.Ending, GameFixture.Field<GameScreen>(game, "currentScreen"));
@@ -171,7 +171,7 @@ namespace DeadEnd.Tests
             WithEndingFromRun(game =>
             {
                 Ending ending = GameFixture.Field<Ending>(game, "ending");
-                GameFrame(game, Tenth);
+                GameFixture.GameFrame(game, Tenth);
                 Assert.Equal(EndingState.FadeOut, ending.State);
 
                 Tap(game);
@@ -232,7 +232,7 @@ namespace DeadEnd.Tests
                     engine.Road = Generator.GetNewRoad();
                     GameFixture.SetField(game, "currentScreen", GameScreen.Gameplay);
                     engine.Distance = MissionManager.MileMission3;
-                    GameFrame(game, Frame);
+                    GameFixture.GameFrame(game, Frame);
                     Assert.Equal(GameScreen.Ending, GameFixture.Field<GameScreen>(game, "currentScreen"));
                     test(game);
                 }
@@ -252,7 +252,7 @@ namespace DeadEnd.Tests
         }
 
         /// <summary>Puts a fat zombie (always run over, never riding) just ahead of the car, in its lane.</summary>
-        static void HitFatZombie(Engine engine)
+        internal static void HitFatZombie(Engine engine)
         {
             float lane = GameFixture.Field<float>(engine, "lastDelta") / engine.InternalResolution.Width;
             float position = engine.PlayerCar.Position + 2;
@@ -289,20 +289,13 @@ namespace DeadEnd.Tests
             return true;
         }
 
-        /// <summary>One game update and draw with the given frame time, as the game loop runs them.</summary>
-        static void GameFrame(DeadEndGame game, GameTime time)
-        {
-            typeof(DeadEndGame).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game, new object[] { time });
-            typeof(DeadEndGame).GetMethod("Draw", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(game, new object[] { time });
-        }
-
         /// <summary>A finger's tap in the middle of the screen, then the frame that reads it.</summary>
         static void Tap(DeadEndGame game)
         {
             var middle = new Vector2(game.GraphicsDevice.Viewport.Width / 2, game.GraphicsDevice.Viewport.Height / 2);
             Touch(TouchLocationState.Pressed, middle);
             Touch(TouchLocationState.Released, middle);
-            GameFrame(game, Frame);
+            GameFixture.GameFrame(game, Frame);
         }
 
         /// <summary>Feeds a touch to MonoGame's touch panel, where the platform feeds the finger (or the mouse).</summary>

@@ -32,17 +32,6 @@ namespace DeadEnd.Tests
             return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
         }
 
-        // Runs the action with the console captured, and returns what it printed.
-        static string Printed(Action action)
-        {
-            var previous = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try { action(); }
-            finally { Console.SetOut(previous); }
-            return output.ToString();
-        }
-
         [Fact]
         public void APurchaseRequestLeavesTheGameATrialWithItsDistanceLimit()
         {
@@ -53,7 +42,7 @@ namespace DeadEnd.Tests
                 DeadEndGame.IsFullGame = false;
 
                 // As the main menu's in-app button does; the store's flow answers Canceled.
-                string printed = Printed(PurchaseManager.RequestPurchase);
+                string printed = GameFixture.Printed(PurchaseManager.RequestPurchase);
                 Assert.Contains("[billing] purchase request deadend.fullgame", printed);
                 Assert.False(DeadEndGame.IsFullGame);
 
@@ -120,7 +109,7 @@ namespace DeadEnd.Tests
                 for (int i = 0; i < steps.Length; i++)
                 {
                     long before = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-                    string printed = Printed(fixture.Activity.PerformStop);
+                    string printed = GameFixture.Printed(fixture.Activity.PerformStop);
                     long after = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
                     var alarms = printed.Split('\n').Where(l => l.StartsWith("[alarm]")).ToList();
@@ -139,7 +128,7 @@ namespace DeadEnd.Tests
                 }
 
                 long last = PlayerStats.LastNotificationDate;
-                Assert.DoesNotContain("[alarm]", Printed(fixture.Activity.PerformStop));
+                Assert.DoesNotContain("[alarm]", GameFixture.Printed(fixture.Activity.PerformStop));
                 Assert.Equal(last, PlayerStats.LastNotificationDate);
             });
         }
@@ -179,6 +168,26 @@ namespace DeadEnd.Tests
         }
 
         [Fact]
+        public void TheReminderPostsNotification1000WithItsDefaultsFollowingTheRingerMode()
+        {
+            var audioManager = (AudioManager)fixture.Activity.GetSystemService(Context.AudioService);
+            var expected = new[] { (RingerMode.Normal, "All"), (RingerMode.Vibrate, "Vibrate, Lights"), (RingerMode.Silent, "Lights") };
+            try
+            {
+                foreach (var (mode, defaults) in expected)
+                {
+                    audioManager.RingerMode = mode;
+                    string printed = GameFixture.Printed(() => new NotificationReceiver().OnReceive(fixture.Activity, new Intent("deadend.NotificationReceiver")));
+                    Assert.Contains("[notification] 1000 Dead End: Zombies are coming! Bring it on! (" + defaults + ", opens deadend.DeadEndActivity)", printed);
+                }
+            }
+            finally
+            {
+                audioManager.RingerMode = RingerMode.Normal;
+            }
+        }
+
+        [Fact]
         public void TheRateDialogComesAtItsThresholdsLaterCountsAgainAndRateOrNoThanksStopsIt()
         {
             File.Delete(Path.Combine(GameFixture.Home, "apprater.prefs"));
@@ -212,7 +221,7 @@ namespace DeadEnd.Tests
             Assert.NotNull(dialog);
 
             // Rate opens the store page; it and No thanks each stop the asking for good.
-            Assert.Contains("[intent] android.intent.action.VIEW market://details?id=deadend", Printed(() => dialog.Click("Rate")));
+            Assert.Contains("[intent] android.intent.action.VIEW market://details?id=deadend", GameFixture.Printed(() => dialog.Click("Rate")));
             for (int i = 0; i < 10; i++)
             {
                 Assert.Null(launch());

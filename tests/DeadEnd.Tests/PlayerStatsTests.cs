@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using DeadEnd.GameState;
 using DeadEnd.SoundEngine;
 using Microsoft.Xna.Framework;
@@ -12,7 +10,7 @@ using Xunit;
 namespace DeadEnd.Tests
 {
     /// <summary>
-    /// The saved game (PlayerStats.SaveStats / LoadStats / ResetStats), the run values that follow
+    /// The saved game (PlayerStats.SaveStats / LoadStats), the run values that follow
     /// the upgrades (ResetGame), and the garage's purchase rule as DeadEndGame runs it on a tap.
     /// </summary>
     [Collection("Game")]
@@ -103,24 +101,6 @@ namespace DeadEnd.Tests
                 File.Delete(file);
                 PlayerStats.LoadStats();
                 AssertDefaults();
-            });
-        }
-
-        [Fact]
-        public void ResetStatsClearsTheProgressAndSavesIt()
-        {
-            fixture.Run(() =>
-            {
-                SetNonDefaults();
-                PlayerStats.SaveStats();
-
-                PlayerStats.ResetStats();
-                AssertProgressCleared();
-
-                // The cleared state is what the next start loads.
-                SetNonDefaults();
-                PlayerStats.LoadStats();
-                AssertProgressCleared();
             });
         }
 
@@ -239,7 +219,7 @@ namespace DeadEnd.Tests
 
         // ---- The saved state ----
 
-        static void SetDefaults()
+        internal static void SetDefaults()
         {
             PlayerStats.BestCombo = PlayerStats.BestKill = PlayerStats.CashFlow = PlayerStats.TotalKill = PlayerStats.TotalSpent = 0;
             PlayerStats.BestDistance = PlayerStats.TotalDistance = 0f;
@@ -255,7 +235,7 @@ namespace DeadEnd.Tests
             SoundManager.IsMusicEnabled = SoundManager.IsSfxEnabled = true;
         }
 
-        static void SetNonDefaults()
+        internal static void SetNonDefaults()
         {
             PlayerStats.BestCombo = PlayerStats.BestKill = PlayerStats.CashFlow = PlayerStats.TotalKill = PlayerStats.TotalSpent = 7;
             PlayerStats.BestDistance = PlayerStats.TotalDistance = 7f;
@@ -271,7 +251,7 @@ namespace DeadEnd.Tests
             MissionManager.GoldenTape = true;
         }
 
-        static void AssertProgressCleared()
+        internal static void AssertProgressCleared()
         {
             Assert.Equal(new uint[5], new[] { PlayerStats.BestCombo, PlayerStats.BestKill, PlayerStats.CashFlow, PlayerStats.TotalKill, PlayerStats.TotalSpent });
             Assert.Equal(0f, PlayerStats.BestDistance);
@@ -296,41 +276,16 @@ namespace DeadEnd.Tests
 
         // ---- The garage, driven by taps as the touch screen gives them ----
 
-        /// <summary>Puts a gesture in MonoGame's queue, where TouchPanel.ReadGesture takes it from.</summary>
-        static void Gesture(GestureType type, Vector2 position, Vector2 delta)
-        {
-            var flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance;
-            var window = (GameWindow)typeof(TouchPanel).GetField("PrimaryWindow", flags).GetValue(null);
-            var state = typeof(GameWindow).GetField("TouchPanelState", flags).GetValue(window);
-            var list = state.GetType().GetField("GestureList", flags).GetValue(state);
-            ((Queue<GestureSample>)list).Enqueue(new GestureSample(type, TimeSpan.Zero, position, Vector2.Zero, delta, Vector2.Zero));
-        }
-
-        void TapAndRunFrame(float x, float y)
-        {
-            fixture.Run(() =>
-            {
-                Gesture(GestureType.Tap, new Vector2(x, y), Vector2.Zero);
-                fixture.Game.RunOneFrame();
-            });
-        }
-
-        GameScreen Screen
-        {
-            get { return GameFixture.Field<GameScreen>(fixture.Game, "currentScreen"); }
-        }
-
         /// <summary>Goes from the main menu to the garage with a tap on its button.</summary>
         void EnterGarage()
         {
             Assert.True(fixture.RunPastSplash());
-            if (Screen != GameScreen.Garage)
+            if (fixture.Screen != GameScreen.Garage)
             {
-                if (Screen != GameScreen.MainMenu)
-                    fixture.Run(() => typeof(DeadEndGame).GetField("currentScreen", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(fixture.Game, GameScreen.MainMenu));
+                fixture.ToMainMenu();
                 var v = fixture.Run(() => fixture.Game.GraphicsDevice.Viewport);
-                TapAndRunFrame(v.Width - v.Height / 2f, v.Height * 0.3f);
-                Assert.Equal(GameScreen.Garage, Screen);
+                fixture.Tap(v.Width - v.Height / 2f, v.Height * 0.3f);
+                Assert.Equal(GameScreen.Garage, fixture.Screen);
             }
             WaitForGarage();
         }
@@ -346,14 +301,14 @@ namespace DeadEnd.Tests
                 if (GameFixture.Field<int>(game, "tutorialToShow") >= 0 && !GameFixture.Field<bool>(game, "tutoClosed")
                     && tutoTime == GameFixture.Field<float>(game, "tutoAppearTime"))
                 {
-                    TapAndRunFrame(v.Width / 2f, v.Height * 0.95f);
+                    fixture.Tap(v.Width / 2f, v.Height * 0.95f);
                     continue;
                 }
                 if (GameFixture.Field<int>(game, "tutorialToShow") == -1
                     && GameFixture.Field<float>(game, "currentMenuDropTime") == GameFixture.Field<float>(game, "menuDropTime")
                     && GameFixture.Field<float>(game, "currentGarageFadeTime") == GameFixture.Field<float>(game, "garageFadeTime"))
                 {
-                    Assert.Equal(GameScreen.Garage, Screen);
+                    Assert.Equal(GameScreen.Garage, fixture.Screen);
                     return;
                 }
                 fixture.Run(() => game.RunOneFrame());
@@ -380,16 +335,16 @@ namespace DeadEnd.Tests
                 float wanted = (0.5f - 0.242f - 0.21f * row - 0.105f) * h;
                 fixture.Run(() =>
                 {
-                    Gesture(GestureType.FreeDrag, new Vector2(v.Width - 5, h / 2), new Vector2(0, wanted - GameFixture.Field<float>(game, "menuOffset")));
+                    GameFixture.Gesture(GestureType.FreeDrag, new Vector2(v.Width - 5, h / 2), new Vector2(0, wanted - GameFixture.Field<float>(game, "menuOffset")));
                     game.RunOneFrame();
                 });
                 y = 0.242f + GameFixture.Field<float>(game, "menuOffset") / h + 0.21f * row + 0.105f;
             }
-            TapAndRunFrame((0.85f * h + v.Width) / 2f, y * h);
+            fixture.Tap((0.85f * h + v.Width) / 2f, y * h);
             Assert.Equal(row, GameFixture.Field<int>(game, "selectedUpgradeItem"));
 
             int before = PlayerStats.CurrentUpdrageLevel[item];
-            TapAndRunFrame(0.575f * h, 0.72f * h);
+            fixture.Tap(0.575f * h, 0.72f * h);
             return PlayerStats.CurrentUpdrageLevel[item] == before + 1;
         }
     }
