@@ -68,8 +68,11 @@ namespace DeadEnd.Tests
                 Pause();
                 Tap(0.1f, 0.9f);
                 Assert.True(fixture.RunFramesUntil(() => fixture.Screen == GameScreen.GameOver, 5));
-                string run = engine.Distance.ToString("#,#0.#0", new CultureInfo("en-US")) + " miles and smashed " + engine.KillCount + " zombies";
+                // The run's distance as the game over shows it: the car coasts on after the end.
+                float miles = GameFixture.Field<float>(fixture.Game, "distanceToDisplay");
+                Assert.InRange(miles, 0.001f, engine.Distance);
                 Assert.True(engine.KillCount > 0);
+                string run = miles.ToString("#,#0.#0", new CultureInfo("en-US")) + " miles and smashed " + engine.KillCount + " zombies";
                 WaitForGameOver();
 
                 string printed = GameFixture.Printed(() => Tap(0.9f, 0.7f));
