@@ -158,10 +158,10 @@ namespace DeadEnd.Tests
                     GameFixture.GameFrame(game, Quarter);
                 }
                 Assert.Equal(EndingState.Message, ending.State);
-                Assert.Equal(GameScreen.Ending, GameFixture.Field<GameScreen>(game, "currentScreen"));
+                Assert.Equal(GameScreen.Ending, fixture.Screen);
 
                 Tap(game);
-                Assert.Equal(GameScreen.GameOver, GameFixture.Field<GameScreen>(game, "currentScreen"));
+                Assert.Equal(GameScreen.GameOver, fixture.Screen);
             });
         }
 
@@ -176,10 +176,10 @@ namespace DeadEnd.Tests
 
                 Tap(game);
                 Assert.Equal(EndingState.Message, ending.State);
-                Assert.Equal(GameScreen.Ending, GameFixture.Field<GameScreen>(game, "currentScreen"));
+                Assert.Equal(GameScreen.Ending, fixture.Screen);
 
                 Tap(game);
-                Assert.Equal(GameScreen.GameOver, GameFixture.Field<GameScreen>(game, "currentScreen"));
+                Assert.Equal(GameScreen.GameOver, fixture.Screen);
             });
         }
 
@@ -224,7 +224,7 @@ namespace DeadEnd.Tests
                 var game = fixture.Game;
                 bool wasFullGame = DeadEndGame.IsFullGame;
                 var engine = GameFixture.Field<Engine>(game, "engine");
-                GameScreen screen = GameFixture.Field<GameScreen>(game, "currentScreen");
+                GameScreen screen = fixture.Screen;
                 try
                 {
                     DeadEndGame.IsFullGame = true;
@@ -233,7 +233,7 @@ namespace DeadEnd.Tests
                     GameFixture.SetField(game, "currentScreen", GameScreen.Gameplay);
                     engine.Distance = MissionManager.MileMission3;
                     GameFixture.GameFrame(game, Frame);
-                    Assert.Equal(GameScreen.Ending, GameFixture.Field<GameScreen>(game, "currentScreen"));
+                    Assert.Equal(GameScreen.Ending, fixture.Screen);
                     test(game);
                 }
                 finally

@@ -163,7 +163,7 @@ namespace DeadEnd.Tests
         /// <summary>Runs the game from wherever it is until its splash and loading are over.</summary>
         public bool RunPastSplash()
         {
-            return RunFramesUntil(() => Field<GameScreen>(Game, "currentScreen") != GameScreen.SplashLoading, 2000);
+            return RunFramesUntil(() => Screen != GameScreen.SplashLoading, 2000);
         }
 
         /// <summary>Puts the game on its main menu, past the splash, from whatever screen a test left.</summary>

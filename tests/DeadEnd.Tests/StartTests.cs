@@ -19,7 +19,7 @@ namespace DeadEnd.Tests
             Assert.True(fixture.RunPastSplash());
 
             Assert.True(GameFixture.Field<bool>(game, "hasFinishedLoading"));
-            Assert.Equal(GameScreen.MainMenu, GameFixture.Field<GameScreen>(game, "currentScreen"));
+            Assert.Equal(GameScreen.MainMenu, fixture.Screen);
             Assert.NotNull(GameFixture.Field<RoadEngine.Engine>(game, "engine"));
             Assert.NotNull(GameFixture.Field<Ending>(game, "ending"));
         }
