@@ -660,6 +660,7 @@ namespace DeadEnd
 		            currentScreen = GameScreen.Pause;
 		            engine.Pause();
 		            currentPauseStep = 0f;
+		            currentPauseBorderTime = 0f;
 		            engine.HasCalledPause = false;
 		            
 		#if DISABLE_SOUND

@@ -25,7 +25,7 @@ namespace DeadEnd.Tests
         }
 
         [Fact]
-        public void EscapePausesARun_EnterOrATapBottomRightResumesIt_AndEscapeQuitsItOnTheGameOverWithItsStatsSaved()
+        public void EscapePausesARun_EnterOrATapBottomRightResumesIt_AndEscapeQuitsItOnTheGameOverWithItsStatsSaved_ALaterPauseSlidesInAnew()
         {
             InRunFromMainMenu(engine =>
             {
@@ -55,6 +55,14 @@ namespace DeadEnd.Tests
                 PlayerStats.CashFlow = PlayerStats.TotalKill = PlayerStats.BestKill = PlayerStats.BestCombo = 0; PlayerStats.BestDistance = 0f;
                 PlayerStats.LoadStats();
                 Assert.Equal(expected, (PlayerStats.CashFlow, PlayerStats.TotalKill, PlayerStats.BestKill, PlayerStats.BestCombo, PlayerStats.BestDistance));
+
+                // A later run's pause slides its border in anew: a second Escape at once, within
+                // the border's quarter second, leaves it on the pause.
+                WaitForGameOver();
+                BackToMainMenu();
+                StartRun(engine);
+                fixture.Press(Keys.Escape);
+                Pause();
             });
         }
 
@@ -204,8 +212,7 @@ namespace DeadEnd.Tests
             fixture.ToMainMenu();
             var engine = GameFixture.Field<Engine>(fixture.Game, "engine");
             PlayerStats.HasSeenTutorial = PlayerStats.HasSeenLowFramerateIndicator = true;
-            Tap(0.5f, 0.6f);
-            Assert.True(fixture.RunFramesUntil(() => fixture.Screen == GameScreen.Gameplay && GameFixture.Field<bool>(engine, "hasStarted"), 300));
+            StartRun(engine);
             try
             {
                 test(engine);
@@ -223,6 +230,13 @@ namespace DeadEnd.Tests
                 WaitForGameOver();
                 BackToMainMenu();
             }
+        }
+
+        /// <summary>A tap on the main menu's play button, then the frames until the run has started.</summary>
+        void StartRun(Engine engine)
+        {
+            Tap(0.5f, 0.6f);
+            Assert.True(fixture.RunFramesUntil(() => fixture.Screen == GameScreen.Gameplay && GameFixture.Field<bool>(engine, "hasStarted"), 300));
         }
 
         /// <summary>A tap at a point given as fractions of the screen, as the game reads it.</summary>
