@@ -449,7 +449,7 @@ namespace DeadEnd
 					#endif
 						
 						selectedMainMenuItem++;
-						selectedMainMenuItem %= 5;
+						selectedMainMenuItem %= 6;
 					}
 					else if(okButton)
 					{
@@ -875,7 +875,7 @@ namespace DeadEnd
 						currentSharedFadeTime = sharedFadeTime;
 					}
 				}
-				else if(cancelButton || (touchTap && touchPosition.Y >= 0.8f && touchPosition.X <= 0.2f))
+				else if((cancelButton && aboutState == 0) || (touchTap && touchPosition.Y >= 0.8f && touchPosition.X <= 0.2f))
 				{
 					cancelButton = false;
 					touchTap = false;
@@ -905,7 +905,7 @@ namespace DeadEnd
 					SoundManager.PlaySfx_Click();
 				#endif
 				}
-				else if((touchTap && aboutState == 0 && touchPosition.Y <= 0.1f && touchPosition.X <= 0.5f) || okButton)
+				else if((touchTap && aboutState == 0 && touchPosition.Y <= 0.1f && touchPosition.X <= 0.5f) || (okButton && aboutState == 0))
 				{
 					touchTap = false;
 					okButton = false;
@@ -2347,7 +2347,7 @@ namespace DeadEnd
 				- paragraph3Measure.Y * 2f - bottomParagraphMeasure.Y) / 2f;
 			float ypos = padding + GraphicsDevice.Viewport.Bounds.Y;
 			
-			spriteBatch.Draw(opaqueWhiteTexture, GraphicsDevice.Viewport.Bounds, menuBackgroundColor * amount);
+			spriteBatch.Draw(opaqueWhiteTexture, GraphicsDevice.Viewport.Bounds, blackBorderColor * amount);
 			
 			spriteBatch.DrawString(menuFont, title1, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
 						- title1Measure.X / 2f, ypos), Color.White * amount,

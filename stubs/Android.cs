@@ -292,6 +292,9 @@ namespace Android.Content.Res
     public class AssetFileDescriptor
     {
         public string Path;
+
+        // Only a path is kept: nothing is open to close.
+        public void Close() { }
     }
 
     // The APK's assets are the files beside the program.

@@ -280,7 +280,7 @@ namespace DeadEnd.RoadEngine
             {
                 // Streak artwork sits 10 cells further into the atlas than the end-of-combo
                 // artwork at index multiplier − 2; cells are 256×128, four per row.
-                int comboId = _currentCombo + 10;
+                int comboId = _currentCombo - 2 + 10;
                 spriteBatch.Draw(_texture, _dest, new Rectangle(comboId % 4 * 256, comboId / 4 * 128, 256, 128), Color.White);
                 spriteBatch.Draw(_texture, _timerBackgroundDest, new Rectangle(0, 1023, 1, 1), Color.White);
                 spriteBatch.Draw(_texture, _timerForegroundDest, new Rectangle(1, 1023, 1, 1), Color.White);

@@ -753,6 +753,7 @@ namespace DeadEnd.RoadEngine
                 }
                 else if (currentTapeTime <= 0)
                 {
+                    currentTapeTime = 0;
                     IsTapeActive = false;
                     SoundManager.PlayMusic_InGame();
                 }
@@ -825,7 +826,7 @@ namespace DeadEnd.RoadEngine
                 DoGameOver(true);
             }
 
-            if (Distance >= 62.0f)
+            if (Distance >= 62.0f && !GameOver)
             {
                 DoGameOver(true);
             }
@@ -1283,7 +1284,7 @@ namespace DeadEnd.RoadEngine
                         {
                             // Only a plain zombie can jump on the car, and only while none is
                             // already there and no tape is playing. Otherwise it is run over.
-                            if (roadObjects[i].Type == ObjectOnRoadType.Zombie1 && !hasZombieOnCar && !IsTapeActive && currentBoosterTime >= 0 && random.NextDouble() <= GameState.GameSettings.ZOMBIE_CAR_CHANCE)
+                            if (roadObjects[i].Type == ObjectOnRoadType.Zombie1 && !hasZombieOnCar && !IsTapeActive && currentBoosterTime <= 0 && random.NextDouble() <= GameState.GameSettings.ZOMBIE_CAR_CHANCE)
                             {
                                 zombieOnCar.Side = roadObjects[i].Side;
                                 hasZombieOnCar = true;
@@ -1855,7 +1856,7 @@ namespace DeadEnd.RoadEngine
                 }
 
                 // The car is queued only while the segment being drawn is the car's own segment.
-                if (baseSegment == rend)
+                if (baseSegment % road.Parts.Length == rend)
                 {
                     float positionOfObject = this.PlayerCar.Position;
                     if (this.PlayerCar.Position > roadSegmentSize * (road.Parts.Length))

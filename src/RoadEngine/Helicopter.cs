@@ -103,7 +103,7 @@ namespace DeadEnd.RoadEngine
             }
 
             if (!this.skipFireFrame && backP > 0.0f && backP <= FireDuration)
-                spriteBatch.Draw(this.texture, position, new Rectangle(512 * frameId, 512, 512, 512), Color.White, 0.0f, new Vector2(256.0f, 256.0f), scale, this.sideEffect, 0.0f);
+                spriteBatch.Draw(this.texture, position, new Rectangle(512 * fireFrameId, 512, 512, 512), Color.White, 0.0f, new Vector2(256.0f, 256.0f), scale, this.sideEffect, 0.0f);
 
             if (!this.skipFireFrame && backP > 0 && backP <= FireDuration)
             {

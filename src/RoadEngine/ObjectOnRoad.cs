@@ -56,9 +56,8 @@ namespace DeadEnd.RoadEngine
                 if (_isAITurning)
                 {
                     _AICurrentTurning += elapsedSeconds;
-                    // The final step can overshoot the target slightly, because the progress ratio
-                    // is not clamped before the turn ends.
-                    PosX = _AITurnFrom + (_AITurnTo - _AITurnFrom) * (_AICurrentTurning / _AITurningTime);
+                    // The progress ratio is clamped, so the final step lands on the target.
+                    PosX = _AITurnFrom + (_AITurnTo - _AITurnFrom) * Math.Min(_AICurrentTurning / _AITurningTime, 1.0f);
 
                     if (_AICurrentTurning >= _AITurningTime)
                     {

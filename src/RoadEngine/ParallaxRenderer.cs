@@ -27,7 +27,7 @@ namespace DeadEnd.RoadEngine
             // start to end speed. With 3 scrolling layers from 10 to 30 the speeds are 10, 20, 30.
             for (int i = fixedBackgroundCount; i < backgroundCount; i++)
             {
-                _scrollSpeed[i] = startScrollSpeed + ((float)(endScrollSpeed - startScrollSpeed) / (float)(backgroundCount - fixedBackgroundCount - 1)) * (i - fixedBackgroundCount);
+                _scrollSpeed[i] = startScrollSpeed + ((float)(endScrollSpeed - startScrollSpeed) / (float)System.Math.Max(backgroundCount - fixedBackgroundCount - 1, 1)) * (i - fixedBackgroundCount);
             }
 
 

@@ -53,6 +53,7 @@ namespace DeadEnd.RoadEngine
 		{
 			this._score = 0;
 			this._distance = 0;
+			UpdateScore();
 		}
 
 		private void UpdateScore()

@@ -227,8 +227,9 @@ namespace DeadEnd.RoadGenerator
         /// </summary>
         private static int AddEnnemies(Road road, int part, int difficulty)
         {
-            // Case 1 puts one marker holding the whole count. Case 0 spreads d markers 50 to 199
-            // parts apart, each with a count of 0, and the gap narrows by 15 per difficulty level.
+            // Case 1 puts one marker holding the whole count of helicopters. Case 0 spreads d
+            // markers 50 to 199 parts apart, each 0, which Engine spawns as one Hummer; the gap
+            // narrows by 15 per difficulty level.
             var chance = random.Next(0, 2);
             var brl = part;
 
@@ -838,7 +839,7 @@ namespace DeadEnd.RoadGenerator
                     // on the left side and state 2 uses sprite 1 on the right.
                     if (curveState == 1 && i % 25 == 0)
                     {
-                        road.Parts[loop1 * zoneLength + i].RightSprite = new Sprite(2, -0.55f * road.Parts[loop1 * zoneLength + i].Size);
+                        road.Parts[loop1 * zoneLength + i].LeftSprite = new Sprite(2, -0.55f * road.Parts[loop1 * zoneLength + i].Size);
                     }
                     else if (curveState == 2 && i % 25 == 0)
                     {

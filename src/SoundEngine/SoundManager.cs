@@ -127,8 +127,11 @@ namespace DeadEnd.SoundEngine
             _carSoundInstance = new SoundPool(1, Android.Media.Stream.Music, 0);
             // SoundPool loads from a raw asset file descriptor, not through the content pipeline,
             // so car.wav must exist under Content/Sounds in the APK assets. Loading is
-            // asynchronous, so a Play right after Load may not be heard.
-            _carSoundInstanceId = _carSoundInstance.Load(Activity.Assets.OpenFd(@"Content/Sounds/car.wav"), 1);
+            // asynchronous, so a Play right after Load may not be heard. The pool keeps its own
+            // copy of the descriptor, so the opened one is closed once Load returns.
+            Android.Content.Res.AssetFileDescriptor carSoundFile = Activity.Assets.OpenFd(@"Content/Sounds/car.wav");
+            _carSoundInstanceId = _carSoundInstance.Load(carSoundFile, 1);
+            carSoundFile.Close();
             // This loops the loaded sound id; the real looping comes from the -1 loop count that
             // PlaySfx_Engine passes to Play.
             _carSoundInstance.SetLoop(_carSoundInstanceId, -1);

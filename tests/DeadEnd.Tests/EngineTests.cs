@@ -6,6 +6,7 @@ using DeadEnd.GameState;
 using DeadEnd.RoadEngine;
 using DeadEnd.RoadGenerator;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
@@ -105,6 +106,38 @@ namespace DeadEnd.Tests
         }
 
         [Fact]
+        public void AStreakShowsTheArtworkOfItsMultiplier_TenCellsPastItsEndOfComboArtwork()
+        {
+            InRun(engine =>
+            {
+                var combo = GameFixture.Field<ComboManager>(engine, "comboManager");
+                var device = fixture.Game.GraphicsDevice;
+                // An atlas whose 256x128 cells, four a row, are each red by 8 times their index.
+                var atlas = new Texture2D(device, 1024, 1024);
+                atlas.SetData(Enumerable.Range(0, 1024 * 1024).Select(p => new Color((p % 1024 / 256 + p / 1024 / 128 * 4) * 8, 0, 0)).ToArray());
+                GameFixture.SetField(combo, "_texture", atlas);
+                for (int kill = 0; kill < 3; kill++)
+                {
+                    combo.AddCombo(false);
+                }
+
+                var target = new RenderTarget2D(device, device.Viewport.Width, device.Viewport.Height);
+                device.SetRenderTarget(target);
+                var batch = new SpriteBatch(device);
+                batch.Begin(SpriteSortMode.Deferred, BlendState.Opaque, SamplerState.PointClamp, null, null);
+                combo.Draw(batch);
+                batch.End();
+                device.SetRenderTarget(null);
+
+                var dest = GameFixture.Field<Rectangle>(combo, "_dest");
+                var pixel = new Color[1];
+                target.GetData(0, new Rectangle(dest.X + dest.Width / 8, dest.Bottom - dest.Height / 8, 1, 1), pixel, 0, 1);
+                Assert.Equal(3 - 2 + 10, pixel[0].R / 8);
+                combo.BreakCombo();
+            }, start: false);
+        }
+
+        [Fact]
         public void ATrapHurtsTheTiresOrTheShieldAsItsSideSays_OncePerTrap()
         {
             InRun(engine =>
@@ -136,6 +169,31 @@ namespace DeadEnd.Tests
                 Assert.True(GameFixture.Field<bool>(engine, "hasZombieOnCar"));
                 Assert.InRange(PlayerStats.ShieldLife, PlayerStats.MaxShieldLife * 2 / 3, PlayerStats.MaxShieldLife - GameSettings.DAMAGE_ZOMBIE_ON_CAR);
                 Assert.False(engine.GameOver);
+            });
+        }
+
+        [Fact]
+        public void NoZombieJumpsOnABoostedCar_OnceTheBoosterIsSpentOneCanAgain()
+        {
+            InRun(engine =>
+            {
+                GameFixture.SetField(engine, "random", new ZombieOnCar());
+                PlayerStats.BoosterCount = 1;
+                var keys = GameFixture.Field<List<Keys>>(typeof(Keyboard), "_keys");
+                keys.Add(Keys.C);
+                try { Frames(engine, 1); }
+                finally { keys.Remove(Keys.C); }
+                Assert.True(GameFixture.Field<float>(engine, "currentBoosterTime") > 0);
+
+                int segment = CarSegment(engine);
+                Place(engine, segment + 8, ObjectOnRoadType.Zombie1, CarTexSide.Back);
+                Assert.True(Frames(engine, 60, () => engine.PlayerCar.Position > (segment + 10) * SegmentSize));
+                Assert.False(GameFixture.Field<bool>(engine, "hasZombieOnCar"), "a zombie jumped on the boosted car");
+
+                Assert.True(Frames(engine, 180, () => GameFixture.Field<float>(engine, "currentBoosterTime") <= 0));
+                segment = CarSegment(engine);
+                Place(engine, segment + 8, ObjectOnRoadType.Zombie1, CarTexSide.Back);
+                Assert.True(Frames(engine, 60, () => GameFixture.Field<bool>(engine, "hasZombieOnCar")), "no zombie jumps on once the booster is spent");
             });
         }
 
@@ -188,6 +246,16 @@ namespace DeadEnd.Tests
 
                     Frames(engine, 1);
                     Assert.True(Engine.IsTapeActive);
+
+                    // Once the tape has played out, the next one goes in.
+                    GameFixture.SetField(engine, "random", new NoZombieOnCar());
+                    Assert.True(Frames(engine, 13 * 60, () => !Engine.IsTapeActive));
+                    Assert.False(engine.GameOver);
+                    MissionManager.TapeAvailable = 1;
+                    keys.Add(Keys.Enter);
+                    try { Frames(engine, 1); }
+                    finally { keys.Remove(Keys.Enter); }
+                    Assert.Equal(0, MissionManager.TapeAvailable);
                 });
             }
             finally
@@ -233,6 +301,18 @@ namespace DeadEnd.Tests
                     Assert.True(engine.GameOver);
                     Assert.True(engine.DisplayEnding);
                     Assert.Equal(MissionManager.MileMission3, engine.Distance, 2);
+
+                    // A later run goes on past mile 10, and mile 62 ends it once.
+                    engine.Road = EmptyRoad();
+                    engine.Start();
+                    Assert.True(RunUntilStarted(engine));
+                    var deaths = new CountedDeaths();
+                    GameFixture.SetField(engine, "random", deaths);
+                    hud.AddDistance(61.99f - engine.Distance);
+                    engine.Distance = 61.99f;
+                    Assert.True(Frames(engine, 30, () => engine.GameOver));
+                    Frames(engine, 30);
+                    Assert.Equal(1, deaths.Count);
                 }, tiltToTurn: true);
             }
             finally
@@ -276,6 +356,19 @@ namespace DeadEnd.Tests
                 Assert.Equal(-1f, left.PosX);
                 Assert.Equal((int)SpriteFrame.Jump1, parts[10].LeftSprite.Value.Id);
             }
+        }
+
+        [Fact]
+        public void AHummerWeavesToTheMirroredLaneAndBack_NeverFurtherOut()
+        {
+            var hummer = new ObjectOnRoad(0, 0, 0.4f, 0, ObjectOnRoadType.Hummer1, CarTexSide.Back, true, true);
+            float widest = 0;
+            for (int i = 0; i < 60 * 60; i++)
+            {
+                hummer.Animate(1 / 60f);
+                widest = Math.Max(widest, Math.Abs(hummer.PosX));
+            }
+            Assert.InRange(widest, 0.4f, 0.4f + 1e-5f);
         }
 
         // ---- helpers ----
@@ -381,6 +474,18 @@ namespace DeadEnd.Tests
         sealed class ZombieOnCar : Random
         {
             public override double NextDouble() => 0.0;
+        }
+
+        /// <summary>Counts the death styles drawn: one for each game over that draws one.</summary>
+        sealed class CountedDeaths : Random
+        {
+            public int Count;
+
+            public override int Next(int minValue, int maxValue)
+            {
+                Count++;
+                return base.Next(minValue, maxValue);
+            }
         }
     }
 }

@@ -67,6 +67,39 @@ namespace DeadEnd.Tests
         }
 
         [Fact]
+        public void AFirstRunAtALowFrameRatePausesWithItsMessageInWhiteOnADarkBackground()
+        {
+            InRunFromMainMenu(engine =>
+            {
+                var game = fixture.Game;
+                var tenth = new Microsoft.Xna.Framework.GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.1));
+                // Ten frames a second, half the lowest rate the measurement accepts.
+                Assert.True(fixture.Run(() =>
+                {
+                    for (int i = 0; i < 100 && fixture.Screen == GameScreen.Gameplay; i++)
+                    {
+                        GameFixture.GameFrame(game, tenth);
+                    }
+                    return fixture.Screen == GameScreen.Pause && engine.PauseTriggeredByLowFrameRate;
+                }));
+                Assert.True(PlayerStats.HasSeenLowFramerateIndicator);
+                Assert.True(fixture.RunFramesUntil(() => GameFixture.Field<float>(game, "currentPauseBorderTime") == GameFixture.Field<float>(game, "pauseBorderTime"), 60));
+
+                var screen = fixture.Run(() =>
+                {
+                    GameFixture.GameFrame(game, tenth);
+                    var viewport = game.GraphicsDevice.Viewport;
+                    var pixels = new Microsoft.Xna.Framework.Color[viewport.Width * viewport.Height];
+                    game.GraphicsDevice.GetBackBufferData(pixels);
+                    return (pixels, viewport.Width, viewport.Height);
+                });
+                var background = screen.pixels[screen.Height / 2 * screen.Width + screen.Width / 50];
+                Assert.True(background.R + background.G + background.B < 3 * 64, "the message's background is " + background);
+                Assert.Contains(screen.pixels, pixel => pixel.R > 200 && pixel.G > 200 && pixel.B > 200);
+            }, lowFramerateSeen: false);
+        }
+
+        [Fact]
         public void TheGameOversShareButtonSharesTheRunsMilesAndKills_AndValidatesMission10()
         {
             InRunFromMainMenu(engine =>
@@ -207,11 +240,12 @@ namespace DeadEnd.Tests
         /// tutorial, and runs frames until the car is under way; then quits the run through the
         /// pause and leaves the game over for the main menu.
         /// </summary>
-        void InRunFromMainMenu(Action<Engine> test)
+        void InRunFromMainMenu(Action<Engine> test, bool lowFramerateSeen = true)
         {
             fixture.ToMainMenu();
             var engine = GameFixture.Field<Engine>(fixture.Game, "engine");
-            PlayerStats.HasSeenTutorial = PlayerStats.HasSeenLowFramerateIndicator = true;
+            PlayerStats.HasSeenTutorial = true;
+            PlayerStats.HasSeenLowFramerateIndicator = lowFramerateSeen;
             StartRun(engine);
             try
             {
