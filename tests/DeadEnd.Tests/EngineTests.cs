@@ -179,10 +179,7 @@ namespace DeadEnd.Tests
             {
                 GameFixture.SetField(engine, "random", new ZombieOnCar());
                 PlayerStats.BoosterCount = 1;
-                var keys = GameFixture.Field<List<Keys>>(typeof(Keyboard), "_keys");
-                keys.Add(Keys.C);
-                try { Frames(engine, 1); }
-                finally { keys.Remove(Keys.C); }
+                Press(engine, Keys.C);
                 Assert.True(GameFixture.Field<float>(engine, "currentBoosterTime") > 0);
 
                 int segment = CarSegment(engine);
@@ -231,10 +228,7 @@ namespace DeadEnd.Tests
                 MissionManager.TapeAvailable = 1;
                 InRun(engine =>
                 {
-                    var keys = GameFixture.Field<List<Keys>>(typeof(Keyboard), "_keys");
-                    keys.Add(Keys.Enter);
-                    try { Frames(engine, 1); }
-                    finally { keys.Remove(Keys.Enter); }
+                    Press(engine, Keys.Enter);
 
                     // DepthOfField (30) segments ahead of the car, 600 parts: two in three hold a zombie.
                     int first = CarSegment(engine) + 30;
@@ -252,9 +246,7 @@ namespace DeadEnd.Tests
                     Assert.True(Frames(engine, 13 * 60, () => !Engine.IsTapeActive));
                     Assert.False(engine.GameOver);
                     MissionManager.TapeAvailable = 1;
-                    keys.Add(Keys.Enter);
-                    try { Frames(engine, 1); }
-                    finally { keys.Remove(Keys.Enter); }
+                    Press(engine, Keys.Enter);
                     Assert.Equal(0, MissionManager.TapeAvailable);
                 });
             }
@@ -437,6 +429,15 @@ namespace DeadEnd.Tests
                 engine.Draw((float)Frame.ElapsedGameTime.TotalSeconds);
             }
             return count;
+        }
+
+        /// <summary>One frame with the key held down, as the keyboard gives a press.</summary>
+        static void Press(Engine engine, Keys key)
+        {
+            var keys = GameFixture.Field<List<Keys>>(typeof(Keyboard), "_keys");
+            keys.Add(key);
+            try { Frames(engine, 1); }
+            finally { keys.Remove(key); }
         }
 
         static bool Frames(Engine engine, int max, Func<bool> until)

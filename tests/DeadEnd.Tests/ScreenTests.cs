@@ -3,6 +3,7 @@ using System.Globalization;
 using DeadEnd.GameState;
 using DeadEnd.RoadEngine;
 using DeadEnd.SoundEngine;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
@@ -72,7 +73,7 @@ namespace DeadEnd.Tests
             InRunFromMainMenu(engine =>
             {
                 var game = fixture.Game;
-                var tenth = new Microsoft.Xna.Framework.GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.1));
+                var tenth = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.1));
                 // Ten frames a second, half the lowest rate the measurement accepts.
                 Assert.True(fixture.Run(() =>
                 {
@@ -89,7 +90,7 @@ namespace DeadEnd.Tests
                 {
                     GameFixture.GameFrame(game, tenth);
                     var viewport = game.GraphicsDevice.Viewport;
-                    var pixels = new Microsoft.Xna.Framework.Color[viewport.Width * viewport.Height];
+                    var pixels = new Color[viewport.Width * viewport.Height];
                     game.GraphicsDevice.GetBackBufferData(pixels);
                     return (pixels, viewport.Width, viewport.Height);
                 });
