@@ -1581,8 +1581,8 @@ namespace DeadEnd
 				
 				spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise);
 				
-				spriteBatch.Draw(pauseTexture, new Rectangle((int)GraphicsDevice.Viewport.Bounds.X + (int)GraphicsDevice.Viewport.Bounds.Width - (int)(GraphicsDevice.Viewport.Bounds.Height * 0.06f),
-					(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.04f), (int)(GraphicsDevice.Viewport.Bounds.Height * 0.04f),
+				spriteBatch.Draw(pauseTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width - (int)(GraphicsDevice.Viewport.Bounds.Height * 0.06f),
+					GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.04f), (int)(GraphicsDevice.Viewport.Bounds.Height * 0.04f),
 					(int)(GraphicsDevice.Viewport.Bounds.Height * 0.04f)), new Rectangle(0, 0, 256, 267), Color.White);
 				
 				spriteBatch.End();
@@ -1617,7 +1617,7 @@ namespace DeadEnd
 		        	
 					spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise);
 					
-					spriteBatch.Draw(tutoTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
+					spriteBatch.Draw(tutoTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2
 						- GraphicsDevice.Viewport.Bounds.Height / 2, GraphicsDevice.Viewport.Bounds.Y, GraphicsDevice.Viewport.Bounds.Height,
 						GraphicsDevice.Viewport.Bounds.Height), Color.White * (currentTutoAppearTime / tutoAppearTime));
 					
@@ -1634,8 +1634,8 @@ namespace DeadEnd
 				spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise);
 				
 				
-				spriteBatch.Draw(pauseTexture, new Rectangle((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.5f) - (int)(GraphicsDevice.Viewport.Bounds.Height * 0.25f),
-					(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.5f) - (int)(GraphicsDevice.Viewport.Bounds.Height * 0.26f), (int)(GraphicsDevice.Viewport.Bounds.Height * 0.52f),
+				spriteBatch.Draw(pauseTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.5f) - (int)(GraphicsDevice.Viewport.Bounds.Height * 0.25f),
+					GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.5f) - (int)(GraphicsDevice.Viewport.Bounds.Height * 0.26f), (int)(GraphicsDevice.Viewport.Bounds.Height * 0.52f),
 					(int)(GraphicsDevice.Viewport.Bounds.Height * 0.5f)), new Rectangle(pauseTextureId * 256, 0, 256, 267), Color.White);
 				
 				if(engine.PauseTriggeredByLowFrameRate)
@@ -1650,13 +1650,13 @@ namespace DeadEnd
 				
 				spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise);
 				
-				spriteBatch.Draw(pauseTexture, new Rectangle((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.5f) - (int)(GraphicsDevice.Viewport.Bounds.Height * 0.183f),
-					(int)GraphicsDevice.Viewport.Bounds.Y + (int)GraphicsDevice.Viewport.Bounds.Height - (int)(GraphicsDevice.Viewport.Bounds.Height * 0.17f), (int)(GraphicsDevice.Viewport.Bounds.Height * 0.367f),
+				spriteBatch.Draw(pauseTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.5f) - (int)(GraphicsDevice.Viewport.Bounds.Height * 0.183f),
+					GraphicsDevice.Viewport.Bounds.Y + GraphicsDevice.Viewport.Bounds.Height - (int)(GraphicsDevice.Viewport.Bounds.Height * 0.17f), (int)(GraphicsDevice.Viewport.Bounds.Height * 0.367f),
 					(int)(GraphicsDevice.Viewport.Bounds.Height * 0.17)), new Rectangle(0, 275, 512, 237), Color.White);
 				
 				if(engine.PauseTriggeredByLimit)
 				{
-					spriteBatch.Draw(inappTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
+					spriteBatch.Draw(inappTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2
 						- GraphicsDevice.Viewport.Bounds.Height / 2, GraphicsDevice.Viewport.Bounds.Y, GraphicsDevice.Viewport.Bounds.Height,
 						GraphicsDevice.Viewport.Bounds.Height), Color.White);
 				}
@@ -1684,8 +1684,8 @@ namespace DeadEnd
 		        spriteBatch.Draw(splashLogoTexture, new Rectangle((GraphicsDevice.Viewport.Bounds.Width - GraphicsDevice.Viewport.Bounds.Height) / 2,
 		        	0, GraphicsDevice.Viewport.Bounds.Height, GraphicsDevice.Viewport.Bounds.Height), Color.White * colorAmount);
 				
-				spriteBatch.DrawString(hudFont, "Now rewinding...", new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.05f),
-					(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.05f)), Color.White * colorAmount,
+				spriteBatch.DrawString(hudFont, "Now rewinding...", new Vector2(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.05f),
+					GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.05f)), Color.White * colorAmount,
 					0f, Vector2.Zero, GraphicsDevice.Viewport.Bounds.Height / 1080f, SpriteEffects.None, 0f);
 				
 				spriteBatch.End();
@@ -1707,7 +1707,7 @@ namespace DeadEnd
 			{
 				engine.Draw((float)gameTime.ElapsedGameTime.TotalSeconds);
 				
-				float movingOut = (float)currentSharedFadeTime / sharedFadeTime;
+				float movingOut = currentSharedFadeTime / sharedFadeTime;
 				
 				spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise);
 				
@@ -1715,12 +1715,12 @@ namespace DeadEnd
 				
 				if(aboutState == 0)
 				{
-					spriteBatch.Draw(aboutTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
+					spriteBatch.Draw(aboutTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2
 						- GraphicsDevice.Viewport.Bounds.Height / 2, GraphicsDevice.Viewport.Bounds.Y, GraphicsDevice.Viewport.Bounds.Height,
 						GraphicsDevice.Viewport.Bounds.Height), Color.White * movingOut);
 					
-					spriteBatch.DrawString(hudFont, "Reset save", new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.05f),
-						(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.05f)), Color.White * movingOut,
+					spriteBatch.DrawString(hudFont, "Reset save", new Vector2(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.05f),
+						GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.05f)), Color.White * movingOut,
 						0f, Vector2.Zero, GraphicsDevice.Viewport.Bounds.Height / 1080f, SpriteEffects.None, 0f);
 					
 					if(MissionManager.MissionAccomplished[5])
@@ -1728,8 +1728,8 @@ namespace DeadEnd
 						Vector2 testLength = hudFont.MeasureString("Replay ending");
 						Vector2 length = testLength * (GraphicsDevice.Viewport.Bounds.Height / 1080f);
 						
-						spriteBatch.DrawString(hudFont, "Replay ending", new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.95f) - length.X,
-							(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.05f)), Color.White * movingOut,
+						spriteBatch.DrawString(hudFont, "Replay ending", new Vector2(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.95f) - length.X,
+							GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.05f)), Color.White * movingOut,
 							0f, Vector2.Zero, GraphicsDevice.Viewport.Bounds.Height / 1080f, SpriteEffects.None, 0f);
 					}
 				}
@@ -1744,8 +1744,8 @@ namespace DeadEnd
 					
 					Vector2 line1Size = hudFont.MeasureString(line1) * yesSize;
 
-					spriteBatch.DrawString(hudFont, line1, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.5f) - line1Size.X / 2f,
-						(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.5f) - line1Size.Y / 2f), Color.White * movingOut,
+					spriteBatch.DrawString(hudFont, line1, new Vector2(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.5f) - line1Size.X / 2f,
+						GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.5f) - line1Size.Y / 2f), Color.White * movingOut,
 						0f, Vector2.Zero, yesSize, SpriteEffects.None, 0f);
 				}
 				
@@ -1761,9 +1761,9 @@ namespace DeadEnd
 			{
 				engine.Draw((float)gameTime.ElapsedGameTime.TotalSeconds);
 				
-				float movingOut = (float)currentGarageFadeTime / garageFadeTime;
+				float movingOut = currentGarageFadeTime / garageFadeTime;
 				
-				if((int)requestScreen == (int)GameScreen.MainMenu)
+				if(requestScreen == GameScreen.MainMenu)
 					DrawMainMenu(movingOut);
 				
 				if(movingOut == 1)
@@ -1777,13 +1777,13 @@ namespace DeadEnd
 		        	GraphicsDevice.Viewport.Bounds.Y, GraphicsDevice.Viewport.Bounds.Height,
 		        	GraphicsDevice.Viewport.Bounds.Height), Color.White * movingOut);
 		        
-				spriteBatch.Draw(garagePinupTexture, new Rectangle((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.88f),
+				spriteBatch.Draw(garagePinupTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.88f),
 		        	GraphicsDevice.Viewport.Bounds.Y, GraphicsDevice.Viewport.Bounds.Width,
 		        	GraphicsDevice.Viewport.Bounds.Height),new Rectangle(1023, 0, 1, 1024), Color.White * movingOut);
 		        
 		        string cashFlow = "Cash: " + ((DeadEnd.GameState.PlayerStats.CashFlow).ToString("C0", culture));
-				spriteBatch.DrawString(hudFont, cashFlow, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.064f),
-					(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.31f)) + cashShakeManager.GetShakeVector(),
+				spriteBatch.DrawString(hudFont, cashFlow, new Vector2(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.064f),
+					GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.31f)) + cashShakeManager.GetShakeVector(),
 					Color.White * movingOut, 0f, Vector2.Zero, GraphicsDevice.Viewport.Bounds.Height / 1080f * 1.5f, SpriteEffects.None, 0f);
 				
 				
@@ -1800,8 +1800,8 @@ namespace DeadEnd
 				{
 					description = DeadEnd.GameState.PlayerStats.UpgradeDescription[upgradeItemOrder[selectedUpgradeItem]];
 				}
-				spriteBatch.DrawString(menuFont, description, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.358f),
-					(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.455f)),
+				spriteBatch.DrawString(menuFont, description, new Vector2(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.358f),
+					GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.455f)),
 					Color.White * movingOut, 0f, Vector2.Zero, GraphicsDevice.Viewport.Bounds.Height / 1080f * 0.75f, SpriteEffects.None, 0f);
 				
 				if(cold == false && selectedUpgradeItem != -1
@@ -1834,7 +1834,7 @@ namespace DeadEnd
 						tutoTexture = inappTexture;
 					}
 					
-					spriteBatch.Draw(tutoTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
+					spriteBatch.Draw(tutoTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2
 						- GraphicsDevice.Viewport.Bounds.Height / 2, GraphicsDevice.Viewport.Bounds.Y, GraphicsDevice.Viewport.Bounds.Height,
 						GraphicsDevice.Viewport.Bounds.Height), Color.White * (currentTutoAppearTime / tutoAppearTime));
 				}
@@ -1846,7 +1846,7 @@ namespace DeadEnd
 			// ------------------------------
 			else if(currentScreen == GameScreen.Highscore)
 			{
-				float movingOut = (float)currentSharedFadeTime / sharedFadeTime;
+				float movingOut = currentSharedFadeTime / sharedFadeTime;
 		        
 				DeadEnd.RoadEngine.Engine.DrawMainMenu = !MissionManager.MissionAccomplished[16];
 				
@@ -1948,7 +1948,7 @@ namespace DeadEnd
 			// ------------------------------
 			else if(currentScreen == GameScreen.Control)
 			{
-				float movingOut = (float)currentSharedFadeTime / sharedFadeTime;
+				float movingOut = currentSharedFadeTime / sharedFadeTime;
 				
 				engine.Draw((float)gameTime.ElapsedGameTime.TotalSeconds);
 				
@@ -1959,18 +1959,18 @@ namespace DeadEnd
 		        	GraphicsDevice.Viewport.Bounds.Width, GraphicsDevice.Viewport.Bounds.Width / 2), Color.White * movingOut);
 		        
 				string tiltToTurnString = "Tilt to turn: " + (!PlayerStats.TiltToTurn? "off" : "on");
-				spriteBatch.DrawString(hudFont, tiltToTurnString, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.64f),
-					(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.43f)),
+				spriteBatch.DrawString(hudFont, tiltToTurnString, new Vector2(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.64f),
+					GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.43f)),
 					Color.White * movingOut, 0f, Vector2.Zero, GraphicsDevice.Viewport.Bounds.Height / 1080f * 1.5f, SpriteEffects.None, 0f);
 					
 				tiltToTurnString = "pro gamers don't use tilt";
-				spriteBatch.DrawString(hudFont, tiltToTurnString, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.64f),
-					(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.49f)),
+				spriteBatch.DrawString(hudFont, tiltToTurnString, new Vector2(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.64f),
+					GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.49f)),
 					Color.White * movingOut, 0f, Vector2.Zero, GraphicsDevice.Viewport.Bounds.Height / 1080f * 0.75f, SpriteEffects.None, 0f);
 				
 				string performanceModeString = "Vibration: " + (!PlayerStats.Vibration? "off" : "on");
-				spriteBatch.DrawString(hudFont, performanceModeString, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.64f),
-					(int)GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.54f)),
+				spriteBatch.DrawString(hudFont, performanceModeString, new Vector2(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width * 0.64f),
+					GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.54f)),
 					Color.White * movingOut, 0f, Vector2.Zero, GraphicsDevice.Viewport.Bounds.Height / 1080f * 1.5f, SpriteEffects.None, 0f);
 				spriteBatch.End();
 				
@@ -1986,7 +1986,7 @@ namespace DeadEnd
 			// ------------------------------
 			else if(currentScreen == GameScreen.Audio)
 			{
-				float movingOut = (float)currentSharedFadeTime / sharedFadeTime;
+				float movingOut = currentSharedFadeTime / sharedFadeTime;
 				
 				engine.Draw((float)gameTime.ElapsedGameTime.TotalSeconds);
 				
@@ -2030,7 +2030,7 @@ namespace DeadEnd
 					ending.Draw((float)gameTime.ElapsedGameTime.TotalSeconds, spriteBatch, GraphicsDevice, menuFont);
 				}
 				
-				float colorAmount = (float)currentGameoverFadeTime / gameoverFadeTime;
+				float colorAmount = currentGameoverFadeTime / gameoverFadeTime;
 				
 				spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise);
 				
@@ -2099,7 +2099,7 @@ namespace DeadEnd
 		        float borderTime; if(gameoverBorderOut == false) borderTime = gameoverBorderTime; else borderTime = blackBorderRemovalTime;
 				DrawBlackBorder(borderLeft - (borderCurrent / borderTime));
 				
-				if((int)requestScreen == (int)GameScreen.MainMenu)
+				if(requestScreen == GameScreen.MainMenu)
 				{
 					DrawMainMenu(currentGameoverFadeTime / gameoverFadeTime);
 				}
@@ -2145,8 +2145,8 @@ namespace DeadEnd
 			
 			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise);
 			
-	        spriteBatch.Draw(mainMenuTexture, new Rectangle((int)GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width - GraphicsDevice.Viewport.Bounds.Height + (int)(GraphicsDevice.Viewport.Bounds.Height * blackBorderOut),
-	        	(int)GraphicsDevice.Viewport.Bounds.Y,
+	        spriteBatch.Draw(mainMenuTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width - GraphicsDevice.Viewport.Bounds.Height + (int)(GraphicsDevice.Viewport.Bounds.Height * blackBorderOut),
+	        	GraphicsDevice.Viewport.Bounds.Y,
 	        	GraphicsDevice.Viewport.Bounds.Height, GraphicsDevice.Viewport.Bounds.Height), Color.White);
 			
 	        spriteBatch.Draw(iconsTexture, new Rectangle((int)(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2 - GraphicsDevice.Viewport.Bounds.Height * 0.15f),
@@ -2182,10 +2182,10 @@ namespace DeadEnd
 			float scaleMultiplier = (float)GraphicsDevice.Viewport.Bounds.Height / 1080f;
 			Vector2 labelSize = hudFont.MeasureString(buttonText) * labelFactor * scaleMultiplier;
 			
-			float padding = (float)(GraphicsDevice.Viewport.Bounds.Height * 0.175f - labelSize.Y) / 2f;
+			float padding = (GraphicsDevice.Viewport.Bounds.Height * 0.175f - labelSize.Y) / 2f;
 			
-			spriteBatch.DrawString(hudFont, buttonText, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + padding,
-					(int)(GraphicsDevice.Viewport.Bounds.Y + GraphicsDevice.Viewport.Bounds.Height) - padding - labelSize.Y), Color.White * (1f - blackBorderOut),
+			spriteBatch.DrawString(hudFont, buttonText, new Vector2(GraphicsDevice.Viewport.Bounds.X + padding,
+					GraphicsDevice.Viewport.Bounds.Y + GraphicsDevice.Viewport.Bounds.Height - padding - labelSize.Y), Color.White * (1f - blackBorderOut),
 					0f, Vector2.Zero, labelFactor * scaleMultiplier, SpriteEffects.None, 0f);
 					
 			spriteBatch.End();
@@ -2220,7 +2220,7 @@ namespace DeadEnd
 			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.None, RasterizerState.CullCounterClockwise);
 			
 			// Cadre
-	        spriteBatch.Draw(opaqueWhiteTexture, new Rectangle((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.85f),
+	        spriteBatch.Draw(opaqueWhiteTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.85f),
 	        	GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.18f + menuOffset),
 	        	GraphicsDevice.Viewport.Bounds.Width, (int)(GraphicsDevice.Viewport.Bounds.Height * 0.215f * iconID.Length)), menuBackgroundColor);
 			
@@ -2246,7 +2246,7 @@ namespace DeadEnd
 			float itemPadding = (float)GraphicsDevice.Viewport.Bounds.Height * 0.010f;
 			float itemStartX = GraphicsDevice.Viewport.Bounds.Height * 0.242f + id * (itemHeight + itemPadding);
 			
-			spriteBatch.Draw(opaqueWhiteTexture, new Rectangle((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.85f),
+			spriteBatch.Draw(opaqueWhiteTexture, new Rectangle(GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.85f),
 	        	GraphicsDevice.Viewport.Bounds.Y + (int)(itemStartX + menuOffset),
 	        	GraphicsDevice.Viewport.Bounds.Width, (int)itemHeight), selected ? itemSelectedColor : (alt? item2Color : item1Color));
 			
@@ -2349,32 +2349,32 @@ namespace DeadEnd
 			
 			spriteBatch.Draw(opaqueWhiteTexture, GraphicsDevice.Viewport.Bounds, blackBorderColor * amount);
 			
-			spriteBatch.DrawString(menuFont, title1, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
+			spriteBatch.DrawString(menuFont, title1, new Vector2(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2
 						- title1Measure.X / 2f, ypos), Color.White * amount,
 					0f, Vector2.Zero, titleSize, SpriteEffects.None, 0f);
 			ypos += title1Measure.Y;
 			
-			spriteBatch.DrawString(menuFont, title2, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
+			spriteBatch.DrawString(menuFont, title2, new Vector2(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2
 						- title2Measure.X / 2f, ypos), Color.White * amount,
 					0f, Vector2.Zero, titleSize, SpriteEffects.None, 0f);
 			ypos += title2Measure.Y + paragraph1Measure.Y;
 			
-			spriteBatch.DrawString(menuFont, paragraph1, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
+			spriteBatch.DrawString(menuFont, paragraph1, new Vector2(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2
 						- paragraph1Measure.X / 2f, ypos), Color.White * amount,
 					0f, Vector2.Zero, normalParagraphSize, SpriteEffects.None, 0f);
 			ypos += paragraph1Measure.Y;
 			
-			spriteBatch.DrawString(menuFont, paragraph2, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
+			spriteBatch.DrawString(menuFont, paragraph2, new Vector2(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2
 						- paragraph2Measure.X / 2f, ypos), Color.White * amount,
 					0f, Vector2.Zero, normalParagraphSize, SpriteEffects.None, 0f);
 			ypos += paragraph2Measure.Y;
 			
-			spriteBatch.DrawString(menuFont, paragraph3, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
+			spriteBatch.DrawString(menuFont, paragraph3, new Vector2(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2
 						- paragraph3Measure.X / 2f, ypos), Color.White * amount,
 					0f, Vector2.Zero, normalParagraphSize, SpriteEffects.None, 0f);
 			ypos += paragraph3Measure.Y * 2f;
 			
-			spriteBatch.DrawString(menuFont, bottomParagraph, new Vector2((int)GraphicsDevice.Viewport.Bounds.X + (int)(GraphicsDevice.Viewport.Bounds.Width / 2)
+			spriteBatch.DrawString(menuFont, bottomParagraph, new Vector2(GraphicsDevice.Viewport.Bounds.X + GraphicsDevice.Viewport.Bounds.Width / 2
 						- bottomParagraphMeasure.X / 2f, ypos), Color.White * amount,
 					0f, Vector2.Zero, bottomSize, SpriteEffects.None, 0f);
 		}

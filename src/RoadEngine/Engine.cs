@@ -1023,7 +1023,7 @@ namespace DeadEnd.RoadEngine
                             // segment, at the far edge of the view.
                             int tapeSegmentId = (int)Math.Floor((this.PlayerCar.Position / roadSegmentSize)) % (road.Parts.Length);
                             tapeSegmentId += this.Camera.DepthOfField;
-                            RoadGenerator.Generator.TapeZombies(road, (int)tapeSegmentId);
+                            RoadGenerator.Generator.TapeZombies(road, tapeSegmentId);
                         }
                     }
                 }
@@ -1720,7 +1720,7 @@ namespace DeadEnd.RoadEngine
                     {
                         float currentWidth = beginSize - widthDiff * i;
                         float currentCurveDiff =  currentCurve - curveDiff * i;
-                        Rectangle toDraw = new Rectangle((int)(InternalResolution.Width / 2 - (float)(InternalResolution.Width * currentWidth) / 2 + currentCurveDiff), beginY - i, (int)(InternalResolution.Width * currentWidth), drawHeight);
+                        Rectangle toDraw = new Rectangle((int)(InternalResolution.Width / 2 - InternalResolution.Width * currentWidth / 2 + currentCurveDiff), beginY - i, (int)(InternalResolution.Width * currentWidth), drawHeight);
                         // Road surface texel: column 8 + stripe phase.
                         spriteBatch.Draw(roadTexture, toDraw, roadTextureRectangle[rendPart.Template, 8 + renderId], Color.White);
                         int width = toDraw.Width;
@@ -1738,11 +1738,11 @@ namespace DeadEnd.RoadEngine
                 if (rendPart.LeftSprite != null)
                 {
                     SpriteDraw inputSprite = new SpriteDraw();
-                    inputSprite.FrameId = (int)rendPart.LeftSprite.Value.Id;
+                    inputSprite.FrameId = rendPart.LeftSprite.Value.Id;
                     inputSprite.Y = this.InternalResolution.Height / 2 + currentRoadPixelId;
                     // spriteSizeFactor divides the scale: Jump1 is drawn at one third of the
                     // common sprite scale.
-                    inputSprite.Scale = spriteScale * (float)currentSize / spriteSizeFactor[inputSprite.FrameId];
+                    inputSprite.Scale = spriteScale * currentSize / spriteSizeFactor[inputSprite.FrameId];
                     inputSprite.MaxY = this.InternalResolution.Height / 2 + maxy;
                     inputSprite.X = (int)((this.InternalResolution.Width / 2) - rendPart.LeftSprite.Value.Position * this.InternalResolution.Width * currentSize + currentCurve);
                     inputSprite.ObjectOnRoad = false;
@@ -1753,9 +1753,9 @@ namespace DeadEnd.RoadEngine
                 if (rendPart.RightSprite != null)
                 {
                     SpriteDraw inputSprite = new SpriteDraw();
-                    inputSprite.FrameId = (int)rendPart.RightSprite.Value.Id;
+                    inputSprite.FrameId = rendPart.RightSprite.Value.Id;
                     inputSprite.Y = this.InternalResolution.Height / 2 + currentRoadPixelId;
-                    inputSprite.Scale = spriteScale * (float)currentSize / spriteSizeFactor[inputSprite.FrameId];
+                    inputSprite.Scale = spriteScale * currentSize / spriteSizeFactor[inputSprite.FrameId];
                     inputSprite.MaxY = this.InternalResolution.Height / 2 + maxy;
                     inputSprite.X = (int)((this.InternalResolution.Width / 2) - rendPart.RightSprite.Value.Position * this.InternalResolution.Width * currentSize + currentCurve);
                     inputSprite.ObjectOnRoad = false;
@@ -1779,7 +1779,7 @@ namespace DeadEnd.RoadEngine
                     float objectBonusSize = percentageForObject * (currentSize - segmentRoadSize);
                     float objectBonusCurve = percentageForObject * (currentCurve - segmentCurve);
                     SpriteDraw inputSprite = new SpriteDraw();
-                    inputSprite.FrameId = (int)rendPart.ObjectOnRoad.CurrentAnimFrame;
+                    inputSprite.FrameId = rendPart.ObjectOnRoad.CurrentAnimFrame;
                     inputSprite.TextureId = (int)rendPart.ObjectOnRoad.Type;
                     inputSprite.Y = this.InternalResolution.Height / 2 + currentRoadPixelId - (int)(percentageForObject * height);
                     inputSprite.Scale = carScale * (currentSize - objectBonusSize);
@@ -1825,7 +1825,7 @@ namespace DeadEnd.RoadEngine
                     float objectBonusSize = percentageForObject * (currentSize - segmentRoadSize);
                     float objectBonusCurve = percentageForObject * (currentCurve - segmentCurve);
                     SpriteDraw inputSprite = new SpriteDraw();
-                    inputSprite.FrameId = (int)rendPart.SuperposedObject.CurrentAnimFrame;
+                    inputSprite.FrameId = rendPart.SuperposedObject.CurrentAnimFrame;
                     inputSprite.TextureId = (int)rendPart.SuperposedObject.Type;
                     inputSprite.Y = this.InternalResolution.Height / 2 + currentRoadPixelId - (int)(percentageForObject * height);
                     inputSprite.Scale = carScale * (currentSize - objectBonusSize);
@@ -1866,7 +1866,7 @@ namespace DeadEnd.RoadEngine
                     float percentageForObject = (positionOfObject - rend * roadSegmentSize) / (roadSegmentSize);
 
                     SpriteDraw inputSprite = new SpriteDraw();
-                    inputSprite.FrameId = (int)this.PlayerCar.CurrentAnimFrame;
+                    inputSprite.FrameId = this.PlayerCar.CurrentAnimFrame;
                     inputSprite.TextureId = (int)ObjectOnRoadType.Player;
                     inputSprite.Y = this.InternalResolution.Height / 2 + currentRoadPixelId - (int)(percentageForObject * height);
                     inputSprite.Scale = carScale;
@@ -1886,7 +1886,7 @@ namespace DeadEnd.RoadEngine
                         // Death animation: 9 frames in the 3x3 sheet. Column = frame % 3, row =
                         // frame / 3, so frame 7 is column 1, row 2. Update stops the counter at 8.
                         inputSprite.FrameId = currentDeathAnimFrame % 3;
-                        inputSprite.Side = (CarTexSide)((int)(currentDeathAnimFrame / 3));                        
+                        inputSprite.Side = (CarTexSide)(currentDeathAnimFrame / 3);                        
                         inputSprite.IsCar = false;
                         inputSprite.TextureId = DeathStyle == 1 ? (int)ObjectOnRoadType.Death1 : (int)ObjectOnRoadType.Death2;
                         sprites.Push(inputSprite);
@@ -1897,8 +1897,8 @@ namespace DeadEnd.RoadEngine
                         // scale: the car, then the zombie with its own texture, frame and side.
                         sprites.Push(inputSprite);
                         inputSprite.TextureId = (int)zombieOnCar.Type;
-                        inputSprite.FrameId = (int)zombieOnCar.CurrentAnimFrame;
-                        inputSprite.Side = (CarTexSide)zombieOnCar.Side;
+                        inputSprite.FrameId = zombieOnCar.CurrentAnimFrame;
+                        inputSprite.Side = zombieOnCar.Side;
                         inputSprite.IsCar = false;
                         sprites.Push(inputSprite);
                     }
@@ -2022,7 +2022,7 @@ namespace DeadEnd.RoadEngine
 
                 if (newHeightToDrawn > 0)
                 {
-                    spriteBatch.Draw(textureForObject, new Rectangle((int)spriteToDraw.X - (int)(textureArea.Width * spriteToDraw.Scale) / 2, (int)newY, (int)(textureArea.Width * spriteToDraw.Scale), (int)(newHeightToDrawn * spriteToDraw.Scale)), new Rectangle(textureArea.X, textureArea.Y, textureArea.Width, newHeightToDrawn), Color.White, 0.0f, Vector2.Zero, carSideEffect, 0.0f);
+                    spriteBatch.Draw(textureForObject, new Rectangle(spriteToDraw.X - (int)(textureArea.Width * spriteToDraw.Scale) / 2, (int)newY, (int)(textureArea.Width * spriteToDraw.Scale), (int)(newHeightToDrawn * spriteToDraw.Scale)), new Rectangle(textureArea.X, textureArea.Y, textureArea.Width, newHeightToDrawn), Color.White, 0.0f, Vector2.Zero, carSideEffect, 0.0f);
                 }
             }
 

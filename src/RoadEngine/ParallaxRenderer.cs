@@ -37,7 +37,7 @@ namespace DeadEnd.RoadEngine
             }
             // Source width keeps the screen's aspect ratio for a destination that is half the
             // screen tall.
-            _screenWidth = (int)(((float)bounds.Width / (float)bounds.Height) * (float)(_backgroundTextures[0].Height * 2.0f));
+            _screenWidth = (int)(((float)bounds.Width / (float)bounds.Height) * (_backgroundTextures[0].Height * 2.0f));
         }
 
         public void Update(float moveAmount, double elapsedSeconds)
