@@ -2094,10 +2094,8 @@ namespace DeadEnd
 				
 				spriteBatch.End();
 				
-		        float borderLeft = 1.0f;
-		        float borderCurrent = currentGameoverBorderTime;
 		        float borderTime; if(gameoverBorderOut == false) borderTime = gameoverBorderTime; else borderTime = blackBorderRemovalTime;
-				DrawBlackBorder(borderLeft - (borderCurrent / borderTime));
+				DrawBlackBorder(1.0f - (currentGameoverBorderTime / borderTime));
 				
 				if(requestScreen == GameScreen.MainMenu)
 				{

@@ -976,10 +976,9 @@ namespace DeadEnd.RoadEngine
                 {
                     // On the road the car accelerates each frame unless the game is over; then it
                     // decelerates to 0.
-                    float lgamePadTurning = 1.0f;
-                    if (lgamePadTurning > 0 && !GameOver)
+                    if (!GameOver)
                     {
-                        this.PlayerCar.Speed += this.PlayerCar.Acceleration * elapsedTimeFactor * lgamePadTurning;
+                        this.PlayerCar.Speed += this.PlayerCar.Acceleration * elapsedTimeFactor;
                     }
                     else
                     {
@@ -1098,9 +1097,7 @@ namespace DeadEnd.RoadEngine
                     }
                 }
 
-                float factor = 0;
-                
-                factor = touchTurning != 0 ? touchTurning : gamePadTurning;
+                float factor = touchTurning != 0 ? touchTurning : gamePadTurning;
 
                 if (GameOver)
                 {
@@ -1703,8 +1700,6 @@ namespace DeadEnd.RoadEngine
                     float endSize = segmentRoadSize * segmentPart.Size;
                     // If beginY equals endY, height is 0 and the scan-line loop below draws
                     // nothing. The divisions by height are never used in that case.
-                    float sizeDiff = (float)endSize / beginSize;
-
                     // The full-width band behind the road is one stretched texel chosen by
                     // template (row) and stripe phase (column 0..3).
                     spriteBatch.Draw(roadTexture, new Rectangle(0, endY, InternalResolution.Width, beginY - endY), roadTextureRectangle[rendPart.Template, renderId], Color.White);

@@ -568,7 +568,6 @@ namespace DeadEnd.RoadGenerator
             // 1 that gives 3 slots covering 0.9 and an inset of 0.05 on each side.
             float backX = -partSize / 2 + objectWidth / 2 + ((partSize - objectsPerRow * objectWidth) / 2);
             var backStart = random.Next(0, objectsPerRow - randomCount + 1);
-            float rowStartX = backX;
             var leftSideExtra = -1;
             var rightSideExtra = -1;
 
