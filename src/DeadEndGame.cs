@@ -889,7 +889,7 @@ namespace DeadEnd
 						SoundManager.PlaySfx_Click();
 				#endif
 				}
-				else if(MissionManager.MissionAccomplished[5]
+				else if(MissionManager.MissionAccomplished[(int)MissionManager.MissionEnum.Mile4]
 					&& ((touchTap && aboutState == 0 && touchPosition.Y <= 0.1f && touchPosition.X > 0.5f) || startButton))
 				{
 					startButton = false;
@@ -1723,7 +1723,7 @@ namespace DeadEnd
 						GraphicsDevice.Viewport.Bounds.Y + (int)(GraphicsDevice.Viewport.Bounds.Height * 0.05f)), Color.White * movingOut,
 						0f, Vector2.Zero, GraphicsDevice.Viewport.Bounds.Height / 1080f, SpriteEffects.None, 0f);
 					
-					if(MissionManager.MissionAccomplished[5])
+					if(MissionManager.MissionAccomplished[(int)MissionManager.MissionEnum.Mile4])
 					{
 						Vector2 testLength = hudFont.MeasureString("Replay ending");
 						Vector2 length = testLength * (GraphicsDevice.Viewport.Bounds.Height / 1080f);

@@ -801,17 +801,17 @@ namespace DeadEnd.RoadEngine
 
             if (!MissionManager.MissionAccomplished[(int)MissionManager.MissionEnum.Mile1] && Distance >= MissionManager.MileMission1)
             {
-                MissionManager.ValidateMission(3);
+                MissionManager.ValidateMission((int)MissionManager.MissionEnum.Mile1);
             }
 
             if (!MissionManager.MissionAccomplished[(int)MissionManager.MissionEnum.Mile2] && Distance >= MissionManager.MileMission2)
             {
-                MissionManager.ValidateMission(4);
+                MissionManager.ValidateMission((int)MissionManager.MissionEnum.Mile2);
             }
 
             if (!MissionManager.MissionAccomplished[(int)MissionManager.MissionEnum.Mile3] && GameState.PlayerStats.TiltToTurn && Distance >= MissionManager.MileMission3)
             {
-                MissionManager.ValidateMission(1);
+                MissionManager.ValidateMission((int)MissionManager.MissionEnum.Mile3);
             }
 
             // Reaching the last distance mission ends the run with the ending. DisplayEnding must
@@ -819,7 +819,7 @@ namespace DeadEnd.RoadEngine
             // sprite.
             if (!MissionManager.MissionAccomplished[(int)MissionManager.MissionEnum.Mile4] && Distance >= MissionManager.MileMission3)
             {
-                MissionManager.ValidateMission(5);
+                MissionManager.ValidateMission((int)MissionManager.MissionEnum.Mile4);
 
                 GameState.PlayerStats.SaveStats();
                 DisplayEnding = true;
@@ -899,14 +899,14 @@ namespace DeadEnd.RoadEngine
                         road.Parts[segmentForObject].ObjectOnRoad = roadObjects[i];
                         road.Parts[segmentForObject].ObjectOnRoad.PreviousSegment = segmentForObject;
                         // Keeps objects 0.1 road widths inside either edge after each segment
-                        // change; the margin comes from BloomThreshold.
-                        if (road.Parts[segmentForObject].ObjectOnRoad.PosX < ((-road.Parts[segmentForObject].Size / 2.0f) + BloomThreshold))
+                        // change.
+                        if (road.Parts[segmentForObject].ObjectOnRoad.PosX < ((-road.Parts[segmentForObject].Size / 2.0f) + 0.1f))
                         {
-                            road.Parts[segmentForObject].ObjectOnRoad.PosX = (-road.Parts[segmentForObject].Size / 2.0f) + BloomThreshold;
+                            road.Parts[segmentForObject].ObjectOnRoad.PosX = (-road.Parts[segmentForObject].Size / 2.0f) + 0.1f;
                         }
-                        else if (road.Parts[segmentForObject].ObjectOnRoad.PosX > (road.Parts[segmentForObject].Size / 2.0f - BloomThreshold))
+                        else if (road.Parts[segmentForObject].ObjectOnRoad.PosX > (road.Parts[segmentForObject].Size / 2.0f - 0.1f))
                         {
-                            road.Parts[segmentForObject].ObjectOnRoad.PosX = (road.Parts[segmentForObject].Size / 2.0f) - BloomThreshold;
+                            road.Parts[segmentForObject].ObjectOnRoad.PosX = (road.Parts[segmentForObject].Size / 2.0f) - 0.1f;
                         }
                     }
                 }
