@@ -68,10 +68,10 @@ namespace DeadEnd.RoadGenerator
         }
 
         /// <summary>
-        /// Two cursors walk the road at the same time. i1 places traps and enemy spawn markers, j1
-        /// places zombie groups, and each stops once it is within 2000 parts of the end. The margin
-        /// keeps pattern writes, which can run several hundred parts past the cursor, inside the
-        /// array.
+        /// Two cursors walk the road at the same time. trapPart places traps and enemy spawn
+        /// markers, zombiePart places zombie groups, and each stops once it is within 2000 parts of
+        /// the end. The margin keeps pattern writes, which can run several hundred parts past the
+        /// cursor, inside the array.
         /// </summary>
         public static void GeneratePatterns(Road road)
         {
@@ -79,38 +79,38 @@ namespace DeadEnd.RoadGenerator
             int spaceBetweenObjects = 50;
             int maxDifficulty = 10;
 
-            int i1 = spaceBetweenPatterns;
-            int i2 = 0;
+            int trapPart = spaceBetweenPatterns;
+            int trapDifficulty = 0;
 
-            int j1 = spaceBetweenPatterns;
-            int j2 = 0;
+            int zombiePart = spaceBetweenPatterns;
+            int zombieDifficulty = 0;
 
             int enemiesIndex = 0;
 
-            // The loop goes on while either cursor still has room. Once i1 is past its limit, the
-            // trap branch below does nothing and only j1 advances.
-            while (i1 <= road.Parts.Length - 2000 ||
-                j1 <= road.Parts.Length - 2000)
+            // The loop goes on while either cursor still has room. Once trapPart is past its limit,
+            // the trap branch below does nothing and only zombiePart advances.
+            while (trapPart <= road.Parts.Length - 2000 ||
+                zombiePart <= road.Parts.Length - 2000)
             {
-                // A part under a steep descent refuses traps, so i1 steps by one until it leaves
-                // that stretch. This also holds up the enemy markers tied to i1.
-                if (road.Parts[i1].CanPutTrap)
+                // A part under a steep descent refuses traps, so trapPart steps by one until it
+                // leaves that stretch. This also holds up the enemy markers tied to trapPart.
+                if (road.Parts[trapPart].CanPutTrap)
                 {
-                    if (i1 <= road.Parts.Length - 2000)
+                    if (trapPart <= road.Parts.Length - 2000)
                     {
                         // Difficulty is 0 to 10 and goes up by one every 4000 parts. Part 12000
                         // gives 3, and from 40000 on it stays at 10.
-                        i2 = i1 / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to i
-                        i2 = Math.Min(i2, maxDifficulty);//cap it to max difficulty
+                        trapDifficulty = trapPart / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to trapPart
+                        trapDifficulty = Math.Min(trapDifficulty, maxDifficulty);//cap it to max difficulty
 
                         // enemiesIndex is a running distance, not a part number. It grows by the
                         // span each spawn group covers plus a random gap of 500 to 1499, narrowed
                         // by 100 per difficulty level, so spawn groups come closer as the road
                         // goes on.
-                        if (i1 >= ennemiesStart && i1 >= enemiesIndex)
+                        if (trapPart >= ennemiesStart && trapPart >= enemiesIndex)
                         {
-                            enemiesIndex += AddEnnemies(road, i1, i2);
-                            enemiesIndex += random.Next(500, 1500 - 100 * i2);
+                            enemiesIndex += AddEnnemies(road, trapPart, trapDifficulty);
+                            enemiesIndex += random.Next(500, 1500 - 100 * trapDifficulty);
                         }
                         
                         // From 0 to 4 structured trap patterns come first, then 0 to 4 fully
@@ -121,100 +121,101 @@ namespace DeadEnd.RoadGenerator
                         for (int number1 = 0; number1 < patternsCount1; number1++)
                         {
                             // Difficulty is worked out again from the cursor each time, since
-                            // every pattern moves i1 forward.
-                            i2 = i1 / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to i
-                            i2 = Math.Min(i2, maxDifficulty);//cap it to max difficulty
+                            // every pattern moves trapPart forward.
+                            trapDifficulty = trapPart / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to trapPart
+                            trapDifficulty = Math.Min(trapDifficulty, maxDifficulty);//cap it to max difficulty
 
-                            if (i1 >= ennemiesStart && i1 >= enemiesIndex)
+                            if (trapPart >= ennemiesStart && trapPart >= enemiesIndex)
                             {
-                                enemiesIndex += AddEnnemies(road, i1, i2);
-                                enemiesIndex += random.Next(500, 1500 - 100 * i2);
+                                enemiesIndex += AddEnnemies(road, trapPart, trapDifficulty);
+                                enemiesIndex += random.Next(500, 1500 - 100 * trapDifficulty);
                             }
 
                             switch (patternType)
                             {
-                                case 0: i1 += PatternWall(road, i1, i2);
+                                case 0: trapPart += PatternWall(road, trapPart, trapDifficulty);
                                     break;
-                                case 1: i1 += PatternAntiWall(road, i1, i2);
+                                case 1: trapPart += PatternAntiWall(road, trapPart, trapDifficulty);
                                     break;
-                                case 2: i1 += PatternLeftColumn(road, i1, i2);
+                                case 2: trapPart += PatternLeftColumn(road, trapPart, trapDifficulty);
                                     break;
-                                case 3: i1 += PatternRightColumn(road, i1, i2);
+                                case 3: trapPart += PatternRightColumn(road, trapPart, trapDifficulty);
                                     break;
-                                case 4: i1 += PatternDoubleColumn(road, i1, i2);
+                                case 4: trapPart += PatternDoubleColumn(road, trapPart, trapDifficulty);
                                     break;
                             }
                             // From the second pattern of a block onward, any of the five shapes
                             // can come up.
                             patternType = random.Next(0, 5);
-                            i1 += spaceBetweenObjects;
+                            trapPart += spaceBetweenObjects;
                         }
 
                         var patternsCount2 = random.Next(0, 5);
 
                         for (int number2 = 0; number2 < patternsCount2; number2++)
                         {
-                            i2 = i1 / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to i
-                            i2 = Math.Min(i2, maxDifficulty);//cap it to max difficulty
+                            trapDifficulty = trapPart / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to trapPart
+                            trapDifficulty = Math.Min(trapDifficulty, maxDifficulty);//cap it to max difficulty
 
-                            if (i1 >= ennemiesStart && i1 >= enemiesIndex)
+                            if (trapPart >= ennemiesStart && trapPart >= enemiesIndex)
                             {
-                                enemiesIndex += AddEnnemies(road, i1, i2);
-                                enemiesIndex += random.Next(500, 1500 - 100 * i2);
+                                enemiesIndex += AddEnnemies(road, trapPart, trapDifficulty);
+                                enemiesIndex += random.Next(500, 1500 - 100 * trapDifficulty);
                             }
 
-                            i1 += PatternFullyRandom(road, i1, i2);
+                            trapPart += PatternFullyRandom(road, trapPart, trapDifficulty);
                         }
 
-                        i1 += spaceBetweenObjects;
+                        trapPart += spaceBetweenObjects;
                     }
                 }
                 else
                 {
-                    // The empty else that follows holds i1 still once it has passed its limit.
-                    i1++;
+                    // The empty else that follows holds trapPart still once it has passed its
+                    // limit.
+                    trapPart++;
                 }
 
-                if (j1 <= road.Parts.Length - 2000)
+                if (zombiePart <= road.Parts.Length - 2000)
                 {
-                    j2 = j1 / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to j
-                    j2 = Math.Min(j2, maxDifficulty);//cap it to max difficulty
+                    zombieDifficulty = zombiePart / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to zombiePart
+                    zombieDifficulty = Math.Min(zombieDifficulty, maxDifficulty);//cap it to max difficulty
 
                     var patternsCount1 = random.Next(0, 5);
                     // Only the first group of a block draws from the three zombie shapes. Later
                     // draws use 0 to 4, and 3 or 4 match no case, so that pass places nothing but
-                    // still adds spaceBetweenObjects to j1.
+                    // still adds spaceBetweenObjects to zombiePart.
                     var patternType = random.Next(0, 3);
 
                     for (int number1 = 0; number1 < patternsCount1; number1++)
                     {
-                        j2 = j1 / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to j
-                        j2 = Math.Min(j2, maxDifficulty);//cap it to max difficulty
+                        zombieDifficulty = zombiePart / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to zombiePart
+                        zombieDifficulty = Math.Min(zombieDifficulty, maxDifficulty);//cap it to max difficulty
 
                         switch (patternType)
                         {
-                            case 0: j1 += ZombiePack(road, j1, j2);
+                            case 0: zombiePart += ZombiePack(road, zombiePart, zombieDifficulty);
                                 break;
-                            case 1: j1 += ZombieColumn(road, j1, j2);
+                            case 1: zombiePart += ZombieColumn(road, zombiePart, zombieDifficulty);
                                 break;
-                            case 2: j1 += ZombieWave(road, j1, j2);
+                            case 2: zombiePart += ZombieWave(road, zombiePart, zombieDifficulty);
                                 break;
                         }
                         patternType = random.Next(0, 5);
-                        j1 += spaceBetweenObjects;
+                        zombiePart += spaceBetweenObjects;
                     }
 
                     var patternsCount2 = random.Next(0, 5);
 
                     for (int number2 = 0; number2 < patternsCount2; number2++)
                     {
-                        j2 = j1 / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to j
-                        j2 = Math.Min(j2, maxDifficulty);//cap it to max difficulty
+                        zombieDifficulty = zombiePart / (maxDifficultyPatterns / maxDifficulty);//increase difficulty according to zombiePart
+                        zombieDifficulty = Math.Min(zombieDifficulty, maxDifficulty);//cap it to max difficulty
             
-                        j1 += ZombieRandom(road, j1, j2);
+                        zombiePart += ZombieRandom(road, zombiePart, zombieDifficulty);
                     }
 
-                    j1 += spaceBetweenObjects;
+                    zombiePart += spaceBetweenObjects;
                 }
             }
         }
@@ -231,12 +232,12 @@ namespace DeadEnd.RoadGenerator
             // markers 50 to 199 parts apart, each 0, which Engine spawns as one Hummer; the gap
             // narrows by 15 per difficulty level.
             var chance = random.Next(0, 2);
-            var brl = part;
+            var markerPart = part;
 
             if (chance == 1)
             {
                 var d = random.Next(1, 1 + (int)(0.34f * difficulty));
-                road.Parts[brl].EnnemiesToPop = d;
+                road.Parts[markerPart].EnnemiesToPop = d;
             }
             else if (chance == 0)
             {
@@ -245,15 +246,15 @@ namespace DeadEnd.RoadGenerator
 
                 for (int i = 0; i < d; i++)
                 {
-                    // Each marker is written before brl moves on, so the returned span ends one
-                    // gap past the last marker.
-                    road.Parts[brl].EnnemiesToPop = 0;
-                    brl += space;
+                    // Each marker is written before markerPart moves on, so the returned span ends
+                    // one gap past the last marker.
+                    road.Parts[markerPart].EnnemiesToPop = 0;
+                    markerPart += space;
                     space = random.Next(50, 200 - 15 * difficulty);
                 }
             }
 
-            return brl - part;
+            return markerPart - part;
         }
 
         /// <summary>
@@ -311,16 +312,16 @@ namespace DeadEnd.RoadGenerator
             var objectsCount = random.Next(1, 15);
             // At difficulty 10 this becomes Next(0, 50), so the first gap can also be zero.
             var space = random.Next(50 - 5 * difficulty, 200 - 15 * difficulty);
-            var i1 = startingPart;
+            var part = startingPart;
 
             for (int i = 0; i < objectsCount; i++)
             {
-                road.Parts[i1].ObjectOnRoad = GetZombie(road.Parts[i1].Size * (float)random.NextDouble() - road.Parts[i1].Size / 2, i1);
-                i1 += space;
+                road.Parts[part].ObjectOnRoad = GetZombie(road.Parts[part].Size * (float)random.NextDouble() - road.Parts[part].Size / 2, part);
+                part += space;
                 space = random.Next(0, 50);
             }
 
-            return i1 - startingPart;
+            return part - startingPart;
         }
 
         /// <summary>
@@ -336,15 +337,15 @@ namespace DeadEnd.RoadGenerator
             // 6.2831855 is 2π as a float, spread over the whole count. With 4 zombies the step is
             // π/2, giving offsets 0, 0.3, 0, -0.3.
             var step = 6.2831855f / objectsCount;
-            var i3 = startingPart;
+            var part = startingPart;
 
             for (int i = 0; i < objectsCount; i++)
             {
-                road.Parts[i3].ObjectOnRoad = GetZombie(start + (float)(Math.Sin(step * i) * width), i3);
-                i3 += random.Next(10, 20);
+                road.Parts[part].ObjectOnRoad = GetZombie(start + (float)(Math.Sin(step * i) * width), part);
+                part += random.Next(10, 20);
             }
 
-            return i3 - startingPart;
+            return part - startingPart;
         }
 
         /// <summary>
@@ -358,16 +359,16 @@ namespace DeadEnd.RoadGenerator
             var end = road.Parts[startingPart].Size * (float)random.NextDouble() - road.Parts[startingPart].Size / 2;
             var objectsCount = 1 + random.Next(0, difficulty);
             var distance = (end - start) / objectsCount;
-            var i3 = startingPart;
+            var part = startingPart;
 
             for (int i = 0; i < objectsCount; i++)
             {
-                road.Parts[i3].ObjectOnRoad = GetZombie(start, i3);
-                i3 += random.Next(2, 10);
+                road.Parts[part].ObjectOnRoad = GetZombie(start, part);
+                part += random.Next(2, 10);
                 start += distance;
             }
 
-            return i3 - startingPart;
+            return part - startingPart;
         }
 
         /// <summary>
@@ -379,44 +380,44 @@ namespace DeadEnd.RoadGenerator
             var packSize = road.Parts[startingPart].Size * 0.2f + road.Parts[startingPart].Size * (0.8f * (float)random.NextDouble());
             var packCenterPoint = (road.Parts[startingPart].Size - packSize) * (float)random.NextDouble() - (road.Parts[startingPart].Size - packSize) / 2;
             var objectsCount = 1 + random.Next(0, difficulty);
-            var i3 = startingPart;
+            var part = startingPart;
 
             for (int i = 0; i < objectsCount; i++)
             {
-                road.Parts[i3].ObjectOnRoad = GetZombie(packCenterPoint + packSize * (float)random.NextDouble() - packSize / 2, i3);
-                i3 += random.Next(2, 10);
+                road.Parts[part].ObjectOnRoad = GetZombie(packCenterPoint + packSize * (float)random.NextDouble() - packSize / 2, part);
+                part += random.Next(2, 10);
             }
 
-            return i3 - startingPart;
+            return part - startingPart;
         }
 
         /// <summary>
         /// The same scatter as ZombieRandom, but with traps. On a part that refuses traps the loop
-        /// still counts the object yet neither places it nor moves i1, so fewer traps are placed
-        /// after it.
+        /// still counts the object yet neither places it nor moves part on, so fewer traps are
+        /// placed after it.
         /// </summary>
         private static int PatternFullyRandom(Road road, int startingPart, int difficulty)
         {
             var objectsCount = random.Next(1, 15);
             var space = random.Next(50 - 5 * difficulty, 200 - 15 * difficulty);
-            var i1 = startingPart;
+            var part = startingPart;
 
             for (int i = 0; i < objectsCount; i++)
             {
-                if (road.Parts[i1].CanPutTrap)
+                if (road.Parts[part].CanPutTrap)
                 {
-                    road.Parts[i1].ObjectOnRoad
-                        = new ObjectOnRoad(i1 * 5, 0f,
-                            road.Parts[i1].Size * (float)random.NextDouble() - road.Parts[i1].Size / 2,
-                            i1, ObjectOnRoadType.Traps1, (CarTexSide)random.Next(0, 3),
+                    road.Parts[part].ObjectOnRoad
+                        = new ObjectOnRoad(part * 5, 0f,
+                            road.Parts[part].Size * (float)random.NextDouble() - road.Parts[part].Size / 2,
+                            part, ObjectOnRoadType.Traps1, (CarTexSide)random.Next(0, 3),
                             false, false);
 
-                    i1 += space;
+                    part += space;
                     space = random.Next(0, 50);
                 }
             }
 
-            return i1 - startingPart;
+            return part - startingPart;
         }
 
         /// <summary>
@@ -750,17 +751,17 @@ namespace DeadEnd.RoadGenerator
                 // stays at 0.7 for the rest of the road.
                 if (i != 0 && i % partsBeforeSizeChange == 0 && zonesReached < zonesToReach)
                 {
-                    for (int brl = 0; brl < zoneLength; brl++)
+                    for (int offset = 0; offset < zoneLength; offset++)
                     {
                         // Each part of the taper loses 0.23 / 250 ≈ 0.00092, so the full step is
                         // complete by the end of the zone.
                         currentSize -= sizeBracket;
-                        road.Parts[i + brl].Size = currentSize;
+                        road.Parts[i + offset].Size = currentSize;
 
-                        if (brl % 25 == 0)
+                        if (offset % 25 == 0)
                         {
-                            road.Parts[i + brl].LeftSprite = new Sprite(4, -0.55f * currentSize);
-                            road.Parts[i + brl].RightSprite = new Sprite(4, 0.55f * currentSize);
+                            road.Parts[i + offset].LeftSprite = new Sprite(4, -0.55f * currentSize);
+                            road.Parts[i + offset].RightSprite = new Sprite(4, 0.55f * currentSize);
                         }
                     }
                     // Moves past the tapered zone. The following write sets the part just after it
@@ -795,7 +796,7 @@ namespace DeadEnd.RoadGenerator
             var curveState = 0;
 
             //how many zones are we in?
-            var loop1 = 0;
+            var zone = 0;
 
             //how much zones do we have?
             var zonesCount = road.Parts.Length / zoneLength;
@@ -809,7 +810,7 @@ namespace DeadEnd.RoadGenerator
             var curveAppearanceChanceGap = (curveAppearanceChanceGoal - curveAppearanceChance) / forcedSegmentCount;
             var segmentsApart = maxDifficultySegmentCurve / forcedSegmentCount;
 
-            for (; loop1 < zonesCount; loop1++)
+            for (; zone < zonesCount; zone++)
             {
                 var actualCurve = 0f;
 
@@ -822,9 +823,9 @@ namespace DeadEnd.RoadGenerator
 
                 // The last two zones both bend by minus the curve reached, bringing the road back
                 // straight. The second of the two sees the curve as zero by then.
-                if (loop1 == zonesCount - 2 || loop1 == zonesCount - 1)
+                if (zone == zonesCount - 2 || zone == zonesCount - 1)
                 {
-                    actualCurve = -road.Parts[loop1 * zoneLength - 1].Curve;
+                    actualCurve = -road.Parts[zone * zoneLength - 1].Curve;
                 }
 
                 for (int i = 0; i < zoneLength; i++)
@@ -832,20 +833,20 @@ namespace DeadEnd.RoadGenerator
                     //its a magic formula that gives the best curve foreach segment
                     double z = 1 + Math.Sin((float)i / zoneLength * Math.PI - Math.PI / 2);
 
-                    road.Parts[loop1 * zoneLength + i].Curve = (float)(currentCurve + actualCurve / 2 * z);
+                    road.Parts[zone * zoneLength + i].Curve = (float)(currentCurve + actualCurve / 2 * z);
 
                     // Sign sprites every 25 parts on the outside of a bend. State 1 uses sprite 2
                     // on the left side and state 2 uses sprite 1 on the right.
                     if (curveState == 1 && i % 25 == 0)
                     {
-                        road.Parts[loop1 * zoneLength + i].LeftSprite = new Sprite(2, -0.55f * road.Parts[loop1 * zoneLength + i].Size);
+                        road.Parts[zone * zoneLength + i].LeftSprite = new Sprite(2, -0.55f * road.Parts[zone * zoneLength + i].Size);
                     }
                     else if (curveState == 2 && i % 25 == 0)
                     {
-                        road.Parts[loop1 * zoneLength + i].RightSprite = new Sprite(1, 0.55f * road.Parts[loop1 * zoneLength + i].Size);
+                        road.Parts[zone * zoneLength + i].RightSprite = new Sprite(1, 0.55f * road.Parts[zone * zoneLength + i].Size);
                     }
 
-                    if (forcedSegmentCount > 0 && (loop1 * zoneLength + i + 1) % segmentsApart == 0)
+                    if (forcedSegmentCount > 0 && (zone * zoneLength + i + 1) % segmentsApart == 0)
                     {
                         forcedSegmentCount--;
                         minimumCurve += minCurveGap;
@@ -892,7 +893,7 @@ namespace DeadEnd.RoadGenerator
             var curveState = 0;
 
             //how many zones are we in?
-            var loop1 = 0;
+            var zone = 0;
 
             //how much zones do we have?
             var zonesCount = road.Parts.Length / zoneLength;
@@ -904,7 +905,7 @@ namespace DeadEnd.RoadGenerator
             var curveAppearanceChanceGap = (curveAppearanceChanceGoal - curveAppearanceChance) / forcedSegmentCount;
             var segmentsApart = maxDifficultySegmentHeight / forcedSegmentCount;
 
-            for (; loop1 < zonesCount; loop1++)
+            for (; zone < zonesCount; zone++)
             {
                 var actualCurve = 0f;
 
@@ -915,9 +916,9 @@ namespace DeadEnd.RoadGenerator
                     case 1: actualCurve = +(minimumCurve + (maximumCurve - minimumCurve) * +(float)random.NextDouble()); break;
                 }
 
-                if (loop1 == zonesCount - 2 || loop1 == zonesCount - 1)
+                if (zone == zonesCount - 2 || zone == zonesCount - 1)
                 {
-                    actualCurve = -road.Parts[loop1 * zoneLength - 1].Height;
+                    actualCurve = -road.Parts[zone * zoneLength - 1].Height;
                 }
 
                 for (int i = 0; i < zoneLength; i++)
@@ -925,16 +926,16 @@ namespace DeadEnd.RoadGenerator
                     //its a magic formula that gives the best curve foreach segment
                     double z = 1 + Math.Sin((float)i / zoneLength * Math.PI - Math.PI / 2);
 
-                    road.Parts[loop1 * zoneLength + i].Height = (float)(currentCurve + actualCurve / 2 * z);
+                    road.Parts[zone * zoneLength + i].Height = (float)(currentCurve + actualCurve / 2 * z);
 
                     // A zone falling by more than 200 is closed to traps, since the pattern loop
                     // checks CanPutTrap before placing.
                     if (actualCurve < -200)
                     {
-                        road.Parts[loop1 * zoneLength + i].CanPutTrap = false;
+                        road.Parts[zone * zoneLength + i].CanPutTrap = false;
                     }
 
-                    if (forcedSegmentCount > 0 && (loop1 * zoneLength + i + 1) % segmentsApart == 0)
+                    if (forcedSegmentCount > 0 && (zone * zoneLength + i + 1) % segmentsApart == 0)
                     {
                         forcedSegmentCount--;
                         minimumCurve += minCurveGap;
